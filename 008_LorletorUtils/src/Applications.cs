@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Windows.Forms;
+
+
+namespace Lorletor.Utils
+{
+    public class Applications
+    {
+        /// <summary>
+        /// Other running processes of this executable, matched by name and then by full path so a
+        /// same-named program elsewhere is excluded.
+        /// </summary>
+        public static IEnumerable<Process> sGetExistingProcesses()
+        {
+            var curr = Process.GetCurrentProcess();
+            foreach (var p in Process.GetProcessesByName(curr.ProcessName))
+            {
+                if (p.Id == curr.Id)
+                    continue;
+
+                if (p.MainModule.FileName == curr.MainModule.FileName)
+                    yield return p;
+            }
+        }
+    }
+}

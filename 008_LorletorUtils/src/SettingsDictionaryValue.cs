@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using Resources = Lorletor.Utils.Properties.Resources;
+
+namespace Lorletor.Utils
+{
+    public class SettingsDictionaryValue<T1, T2>
+        : XDictionary<T1, T2>, ISettingsCollection
+        where T2 : class, ISettings
+    {
+        public void CopyFrom(Object obj)
+        {
+            var rhs = obj as SettingsDictionaryValue<T1, T2>;
+            if (rhs == null)
+                throw new InvalidCastException();
+
+            Clear();
+
+            foreach (var itm in rhs)
+                this[itm.Key] = Settings.sSafeCopy(itm.Value);
+        }
+
+        public Object Clone()
+        {
+            var retVal = New() as SettingsDictionaryValue<T1, T2>;
+            retVal.CopyFrom(this);
+            return retVal;
+        }
+
+        public Object New()
+        {
+            return GetType().GetConstructor(Type.EmptyTypes).Invoke(null);
+        }
+
+        public Boolean AllEquals(ISettingsCollection obj)
+        {
+            var rhs = obj as SettingsDictionaryValue<T1, T2>;
+            if (rhs == null)
+                return false;
+            return Lorletor.Utils.Collections.AllEquals(this, rhs);
+        }
+
+        public int GetAllHashCodes()
+        {
+            return Lorletor.Utils.Collections.GetHashCode(this);
+        }
+
+        public IEnumerable<ISettings> GetSubSettings()
+        {
+            // Only values are ISettings, so traversal recurses into values only.
+            return Values;
+        }
+    }
+}
