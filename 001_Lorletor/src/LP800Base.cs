@@ -384,14 +384,16 @@ namespace Lorletor
                 {
                     case GENERAL_SEND_SOFTADDR:
                     case GENERAL_SEND_ADDRESSES:
+                    case GENERAL_SEND_ADDRESSESRANGE:
                         // add the devices
                         mDualAddresses.Clear();
                         bool readExtra = false;
                         do
                         {
-                            byte subAddr = 0x01;
+                            byte subAddr = (byte)(mDevices.Count + 1);
                             // Every record is one count byte followed by 4 data bytes. Byte 0 is
-                            // replaced by the running sub-address, starting at 1. The loop stops
+                            // replaced by the running sub-address, starting at 1 (after a reread,
+                            // after the devices already read). The loop stops
                             // once mDevices reaches the count just read.
                             int DevCount = ReadByte();
                             try
@@ -417,6 +419,7 @@ namespace Lorletor
                                     DevCount = ReadByte();
                                     subAddr++; // increment the extended Address
                                 }
+                                readExtra = false;
                             }
                             catch
                             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lorletor.Utils;
-using Lorletor.Utils.IO;
 using System.Xml.Serialization;
 
 namespace Lorletor.Panels.Common

@@ -492,33 +492,33 @@ namespace Lorletor.Panels.Common
     #region Indator properties
 
     [XmlIgnore]
-    public bool IsANetwork { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.Network; } }
+    public bool IsANetwork { get { return mType.LocType == FlexLocationType.Network.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanel { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.Panel; } }
+    public bool IsAPanel { get { return mType.LocType == FlexLocationType.NetworkPanel.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelChannel { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelChannel; } }
+    public bool IsAPanelChannel { get { return mType.LocType == FlexLocationType.NetworkPanelChannel.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelBoard { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelBoard; } }
+    public bool IsAPanelBoard { get { return mType.LocType == FlexLocationType.NetworkPanelBoard.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelBoardChannel { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelBoardChannel; } }
+    public bool IsAPanelBoardChannel { get { return mType.LocType == FlexLocationType.NetworkPanelBoardChannel.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelBoardLine { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelBoardLine; } }
+    public bool IsAPanelBoardLine { get { return mType.LocType == FlexLocationType.NetworkPanelBoardLine.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelBoardZS { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelBoardZS; } }
+    public bool IsAPanelBoardZS { get { return mType.LocType == FlexLocationType.NetworkPanelBoardZS.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelBoardLineDevice { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelBoardLineDevice; } }
+    public bool IsAPanelBoardLineDevice { get { return mType.LocType == FlexLocationType.NetworkPanelBoardLineDevice.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsALoop { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelLoop; } }
+    public bool IsALoop { get { return mType.LocType == FlexLocationType.NetworkPanelLoop.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsADevice { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelLoopDevice; } }
+    public bool IsADevice { get { return mType.LocType == FlexLocationType.NetworkPanelLoopDevice.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAZone { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.Zone; } }
+    public bool IsAZone { get { return mType.LocType == FlexLocationType.NetworkZone.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelZone { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelZone; } }
+    public bool IsAPanelZone { get { return mType.LocType == FlexLocationType.NetworkPanelZone.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelZA { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelZA; } }
+    public bool IsAPanelZA { get { return mType.LocType == FlexLocationType.NetworkPanelZA.LOCTYPE; } }
     [XmlIgnore]
-    public bool IsAPanelZS { get { return mType.LocType == (int)FlexLocationType.LOCTYPE.PanelZS; } }
+    public bool IsAPanelZS { get { return mType.LocType == FlexLocationType.NetworkPanelZS.LOCTYPE; } }
 
     /// <summary>
     /// These use a type test, so they also hold for any type that derives from the named one. That

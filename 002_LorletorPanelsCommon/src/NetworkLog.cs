@@ -1184,7 +1184,7 @@ namespace Lorletor.Panels.Common
 			// is found, giving [A, B, C]. Columns with no match after them in the source go to the
 			// end, because t starts at Count. Matching is by Name only, so an existing column
 			// keeps its own Display and widths.
-			foreach(var rhsCol in log.Columns.ToArray().Reverse())
+			foreach(var rhsCol in Enumerable.Reverse(log.Columns.ToArray()))
 			{
 				var col = this.Columns.FirstOrDefault(r => r.Name == rhsCol.Name);
 

@@ -185,7 +185,7 @@ namespace Lorletor.Panels.Common
 		{
 			// FirstOrDefault gives the newest match only because the list is kept sorted newest
 			// first; returns null if there is none.
-			return this.ZLogsDirect.FirstOrDefault(r => (r.EventType & NetworkLog.Event.TYPE.IS_RESET) > 0);
+			return this.ZLogsDirect.FirstOrDefault(r => (r.EventType & NetworkLog.EVENTTYPE.Reset) > 0);
 		}
 
 
@@ -194,7 +194,7 @@ namespace Lorletor.Panels.Common
 		/// </summary>
 		public NetworkLog.Event FindNewestMute()
 		{
-			return this.ZLogsDirect.FirstOrDefault(r => (r.EventType & NetworkLog.Event.TYPE.IS_MUTE) > 0);
+			return this.ZLogsDirect.FirstOrDefault(r => (r.EventType & NetworkLog.EVENTTYPE.Mute) > 0);
 		}
 
 
@@ -210,7 +210,7 @@ namespace Lorletor.Panels.Common
 				if (e.Location.NetworkAddress != networkAddress) { continue; }
 
 				yield return e;
-				if ((e.EventType & NetworkLog.Event.TYPE.IS_RESET) > 0) { break; }
+				if ((e.EventType & NetworkLog.EVENTTYPE.Reset) > 0) { break; }
 			}
 		}
 

@@ -300,70 +300,70 @@ namespace Lorletor.Panels.Common
 		/// </summary>
 		public virtual void		AdjustState(NetworkLog.Event log)
 		{
-			if ((log.EventType & NetworkLog.Event.TYPE.IS_ALARM) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.Alarm) > 0)
 			{
 				this.xAddState(NetworkStatus.STATE.Alarm, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.REMOVES_ALARM) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.AlarmEnd) > 0)
 			{
 				// Only states with the same location whose removing IDs include this event's type
 				// ID are cleared, so one clear does not remove alarms from other locations.
 				this.xRemoveState(NetworkStatus.STATE.Alarm, log.EventTypeID, log.Location, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.IS_SUPERVISORY) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.Mute) > 0)
 			{
 				// Supervisory events are recorded as Alarm, because there is no separate
 				// supervisory state.
 				this.xAddState(NetworkStatus.STATE.Alarm, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.IS_FAULT) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.Fault) > 0)
 			{
 				this.xAddState(NetworkStatus.STATE.Fault, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.REMOVES_FAULT) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.FaultEnd) > 0)
 			{
 				this.xRemoveState(NetworkStatus.STATE.Fault, log.EventTypeID, log.Location, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.IS_ACTIVATED) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.Activated) > 0)
 			{
 				this.xAddState(NetworkStatus.STATE.Activated, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.REMOVES_ACTIVATED) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.Deactivated) > 0)
 			{
 				// Removing Activated clears every Activated state, whatever its location or ID.
 				this.xRemoveState(NetworkStatus.STATE.Activated, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.IS_PREALARM) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.PreAlarm) > 0)
 			{
 				this.xAddState(NetworkStatus.STATE.PreAlarm, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.REMOVES_PREALARM) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.PreAlarmEnd) > 0)
 			{
 				this.xRemoveState(NetworkStatus.STATE.PreAlarm, log.EventTypeID, log.Location, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.IS_TEST) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.TestStart) > 0)
 			{
 				this.xAddState(NetworkStatus.STATE.Test, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.IS_TEST_REPORT) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.TestFoundFaults) > 0)
 			{
 				this.xAddState(NetworkStatus.STATE.Test, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.REMOVES_TEST) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.TestEnd) > 0)
 			{
 				this.xRemoveState(NetworkStatus.STATE.Test, log);
 			}
-			if ((log.EventType & NetworkLog.Event.TYPE.REMOVES_TEST_REPORT) > 0)
+			if ((log.EventType & NetworkLog.EVENTTYPE.TestEnd) > 0)
 			{
 				this.xRemoveState(NetworkStatus.STATE.Test, log);
 			}
-			// Clearing Disabled needs both IS_ENABLED and IS_PASSIVE, and never happens for a
+			// Clearing Disabled needs both Enable and Passive importance, and never happens for a
 			// Zone.
-			if (((log.EventType & NetworkLog.Event.TYPE.IS_ENABLED) > 0) && ((log.EventType & NetworkLog.Event.TYPE.IS_PASSIVE) > 0) && !(this is NetworkItem.Zone))
+			if (((log.EventType & NetworkLog.EVENTTYPE.Enable) > 0) && (log.Importance == NetworkLog.IMPORTANCE.Passive) && !(this is NetworkItem.Zone))
 			{
 				this.xRemoveState(NetworkStatus.STATE.Disabled, log);
 			}
-			if (((log.EventType & NetworkLog.Event.TYPE.IS_DISABLED) > 0) && ((log.EventType & NetworkLog.Event.TYPE.IS_PASSIVE) > 0))
+			if (((log.EventType & NetworkLog.EVENTTYPE.Disable) > 0) && (log.Importance == NetworkLog.IMPORTANCE.Passive))
 			{
 				// Removing before adding means a repeated disable event replaces the old Disabled
 				// state instead of stacking a second one.

@@ -652,9 +652,9 @@ namespace Lorletor.Panels.Common
         {
             FlexLocation loc = log.Location;
 
-            // EventType is a bit set. Any event carrying the NETWORK bit resets the whole
+            // EventType is a bit set. Any event carrying the Reset bit resets the whole
             // addressed network and touches nothing else.
-            if ((log.EventType & NetworkLog.EventType.NETWORK) > 0)
+            if ((log.EventType & NetworkLog.EVENTTYPE.Reset) > 0)
             {
                 var item = FindNetworkItem(loc.NetworkAddress);
                 if (item != null)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Lorletor.Utils;
-using Lorletor.Utils.IO;
 
 namespace Lorletor.Panels.Common
 {

@@ -217,8 +217,8 @@ namespace Lorletor.SI.Config
 
                     // The zones are copied so the old groups keep their own lists while other
                     // items still use them.
-                    newGroup.UnpackedZones.AddRange (sortedZGs[0].UnpackedZones.sCopyRange ());
-                    newGroup.UnpackedZones.AddRange (sortedZGs[1].UnpackedZones.sCopyRange ());
+                    newGroup.UnpackedZones.AddRange (SettingsCollection.sCopyRange (sortedZGs[0].UnpackedZones));
+                    newGroup.UnpackedZones.AddRange (SettingsCollection.sCopyRange (sortedZGs[1].UnpackedZones));
                     newGroup.RemoveRepeatedUnpackedZones ();
 
                     // Remove all the old groups

@@ -299,7 +299,7 @@ namespace Lorletor.SI.Config
             {
                 foreach (FireInputSet inputSet in site.InputSets.Sets)
                 {
-                    List<InputOnPanel> inputs = xsGetInputsFor(site, inputSet);
+                    List<InputOnPanel> inputs = xGetInputsFor(site, inputSet);
 
                     // Input sets with no matching panel inputs are skipped.
                     if (inputs.Count == 0)

@@ -679,7 +679,7 @@ namespace Lorletor.SI.Config
                     yield return mHybrid;
                 }
 
-                foreach (ISettings s in Settings.sSafeEnumerate<ISettings>(mDevices))
+                foreach (ISettings s in Settings.sSafeEnumerate(mDevices))
                 {
                     yield return s;
                 }

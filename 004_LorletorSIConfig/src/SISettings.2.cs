@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lorletor.Utils;
-using Lorletor.Utils.WPF;
 using System.ComponentModel;
-using System.Ext;
 using System.Xml.Serialization;
 using Lorletor.Panels.Common;
 using Lorletor.Devices.Common;
@@ -90,7 +88,7 @@ namespace Lorletor.SI.Config
         /// A floor-plan device placed on a floor, tied to a panel, loop and address through its
         /// Location entry.
         /// </summary>
-        public class FloorViewDevice : FloorViewElement
+        public class FloorViewDevice : FloorViewElement, IFloorElement
         {
             public AllocatedEntry Location { get; set; }
 

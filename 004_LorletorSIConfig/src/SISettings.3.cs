@@ -13,12 +13,10 @@ using Lorletor.Panels.Common;
 
 namespace Lorletor.SI.Config
 {
-    public class SISettings : SettingsIdentifiable
+    public partial class SISettings : SettingsIdentifiable
     {
-        public abstract class LoopZone : SettingsIdentifiable
+        public abstract partial class LoopZone : SettingsIdentifiable
         {
-            public int Number { get; set; }
-
             /// <summary>
             /// Copying from an object that is not a LoopZone throws InvalidCastException after the
             /// base part has been copied.

@@ -186,11 +186,7 @@ namespace Lorletor.SI.Config
 
             public IEnumerable<SetFireDevice> FindDeviceSetsOnZone(int zone)
             {
-                // Set devices are walked unsorted, unlike the device search above.
-                foreach (var loop in EnumerateFireLoops(true))
-                    foreach (var setDevice in loop.EnumerateFireSetDevices(false))
-                        if (setDevice.ZoneNumber == zone)
-                            yield return setDevice;
+                return EnumerateSetFireDevices(zone);
             }
 
             /// <summary>
@@ -419,23 +415,9 @@ namespace Lorletor.SI.Config
                 return EnumerateFireLoops(sort);
             }
 
-            public IEnumerable<FireLoop> EnumerateFireLoops(bool sort)
-            {
-                // The sort is an ordered view and does not reorder Loops itself. Enumeration is
-                // deferred until the caller iterates.
-                foreach (var fl in sort ? Loops.OrderBy(r => r.Number) : Loops)
-                    yield return fl;
-            }
-
             public override IEnumerable<Zone> EnumerateZones(bool sort)
             {
                 return EnumerateFireZones(sort);
-            }
-
-            public IEnumerable<FireZone> EnumerateFireZones(bool sort)
-            {
-                foreach (var fz in sort ? Zones.OrderBy(r => r.Number) : Zones)
-                    yield return fz;
             }
 
             public string RFSerialToString()

@@ -112,31 +112,31 @@ namespace Lorletor.SI.Config
             if (this.ZoneGroups != null)
                yield return this.ZoneGroups;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Loops))
+            foreach (var p in Settings.sSafeEnumerate (this.Loops))
                yield return p;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Zones))
+            foreach (var p in Settings.sSafeEnumerate (this.Zones))
                yield return p;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Outputs))
+            foreach (var p in Settings.sSafeEnumerate (this.Outputs))
                yield return p;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Inputs))
+            foreach (var p in Settings.sSafeEnumerate (this.Inputs))
                yield return p;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Data))
+            foreach (var p in Settings.sSafeEnumerate (this.Data))
                yield return p;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Logs))
+            foreach (var p in Settings.sSafeEnumerate (this.Logs))
                yield return p;
             
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.LCConvSounderProds))
+            foreach (var p in Settings.sSafeEnumerate (this.LCConvSounderProds))
                yield return p;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.LCAuxBoardProds))
+            foreach (var p in Settings.sSafeEnumerate (this.LCAuxBoardProds))
                yield return p;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.LCAccessoryProds))
+            foreach (var p in Settings.sSafeEnumerate (this.LCAccessoryProds))
                yield return p;
          }
 
@@ -145,36 +145,15 @@ namespace Lorletor.SI.Config
          /// </summary>
          protected override void xPostLoadProcessing ()
          {
+            // The base step gives a panel loaded without an ID a new one, as for every other node.
+            base.xPostLoadProcessing ();
+
             // Zones are normalized before anything else, so the zone group build below sees the
             // normalized zones.
             this.NormalizeZones ();
 
-            try
-            {
-               // Any exception in this block, including a null panel or a failed load, ends the
-               // block quietly. Missing outputs and automatic zone groups may then be left
-               // unbuilt, but the zone group repair below still runs.
-               Lorletor.Panels.FireAll.FirePanel panel = Lorletor.Panels.Common.Panel.sLoadPanel (typeof (Lorletor.Panels.FireAll.FirePanel), this.TypeID, Device.FAILACTION.Return) as Lorletor.Panels.FireAll.FirePanel;
-
-               this.CreateMissingOutputs (panel);
-
-               var site = this.xFindParent<FireSite> ();
-
-               // Automatic zone groups need the owning site, so a panel without a FireSite parent
-               // skips the build.
-               if (site != null)
-                  this.BuildAutomaticZoneGroupsIfReq (site, panel, false);
-
-               // This can only clear the flag, never set it. A stored true survives only when the
-               // panel type reports that it may support zone groups.
-               this.EnableAutomaticZoneGroups = this.EnableAutomaticZoneGroups && panel.MaySupportZoneGroups;
-            }
-            catch
-            {
-            }
-
-            // This runs after the try block so a failed panel load still leaves a usable, non-null
-            // ZoneGroups.
+            // This runs before the try block, so the automatic build there finds every group and a
+            // failed panel load still leaves a usable, non-null ZoneGroups.
             if (this.ZoneGroups == null)
             {
                this.ZoneGroups = new FireZoneGroups ();
@@ -192,6 +171,30 @@ namespace Lorletor.SI.Config
             }
 
             this.ZoneGroups.CreateMissingGroups ();
+
+            try
+            {
+               // Any exception in this block, including a null panel or a failed load, ends the
+               // block quietly. Missing outputs and automatic zone groups may then be left
+               // unbuilt, but the zone group repair above has already run.
+               Lorletor.Panels.FireAll.FirePanel panel = Lorletor.Panels.Common.Panel.sLoadPanel (typeof (Lorletor.Panels.FireAll.FirePanel), this.TypeID, Lorletor.Devices.Common.Device.FAILACTION.Return) as Lorletor.Panels.FireAll.FirePanel;
+
+               this.CreateMissingOutputs (panel);
+
+               var site = this.xFindParent<FireSite> ();
+
+               // Automatic zone groups need the owning site, so a panel without a FireSite parent
+               // skips the build.
+               if (site != null)
+                  this.BuildAutomaticZoneGroupsIfReq (site, panel, false);
+
+               // This can only clear the flag, never set it. A stored true survives only when the
+               // panel type reports that it may support zone groups.
+               this.EnableAutomaticZoneGroups = this.EnableAutomaticZoneGroups && panel.MaySupportZoneGroups;
+            }
+            catch
+            {
+            }
 
             // This walk assumes Loops, each Devices and each Outputs list are non-null after
             // loading.
@@ -616,7 +619,7 @@ namespace Lorletor.SI.Config
             foreach (var s in base.xEnumerateSubSettings ())
                yield return s;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Allocated))
+            foreach (var p in Settings.sSafeEnumerate (this.Allocated))
                yield return p;
          }
 
@@ -747,7 +750,7 @@ namespace Lorletor.SI.Config
             foreach (var s in base.xEnumerateSubSettings ())
                yield return s;
 
-            foreach (var p in Settings.sSafeEnumerate<ISettings> (this.Allocated))
+            foreach (var p in Settings.sSafeEnumerate (this.Allocated))
                yield return p;
          }
 

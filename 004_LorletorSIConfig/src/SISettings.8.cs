@@ -570,15 +570,15 @@ namespace Lorletor.SI.Config
 
             /// <summary>
             /// Text form of the version for XML; the Version itself is ignored by the serializer.
-            /// Null clears it, an empty version reads back as an empty string, and any other string
-            /// must parse as a Version or the setter throws.
+            /// Null or an empty string (what a missing version saves as) clears it, and any other
+            /// string must parse as a Version or the setter throws.
             /// </summary>
             public string LoopVersionText
             {
                 get { return LoopVersion != null ? LoopVersion.ToString() : String.Empty; }
                 set
                 {
-                    if (value == null) { this.LoopVersion = null; return; }
+                    if (string.IsNullOrEmpty(value)) { this.LoopVersion = null; return; }
                     this.LoopVersion = new Version(value);
                 }
             }
@@ -587,7 +587,7 @@ namespace Lorletor.SI.Config
                 get { return DisplayVersion != null ? DisplayVersion.ToString() : String.Empty; }
                 set
                 {
-                    if (value == null) { this.DisplayVersion = null; return; }
+                    if (string.IsNullOrEmpty(value)) { this.DisplayVersion = null; return; }
                     this.DisplayVersion = new Version(value);
                 }
             }
@@ -596,7 +596,7 @@ namespace Lorletor.SI.Config
                 get { return RFVersion != null ? RFVersion.ToString() : String.Empty; }
                 set
                 {
-                    if (value == null) { this.RFVersion = null; return; }
+                    if (string.IsNullOrEmpty(value)) { this.RFVersion = null; return; }
                     this.RFVersion = new Version(value);
                 }
             }

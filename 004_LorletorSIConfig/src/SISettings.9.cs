@@ -541,7 +541,7 @@ namespace Lorletor.SI.Config {
             }
             set {
 
-               if (value == null) {
+               if (string.IsNullOrEmpty(value)) {
 
                   this.HostSoftwareVersion = null;
 
@@ -565,11 +565,11 @@ namespace Lorletor.SI.Config {
                return string.Empty;
 
             }
-            // The same rules as HostSoftwareVersionText: null clears the value, and text that does
-            // not parse throws.
+            // The same rules as HostSoftwareVersionText: null or empty clears the value, and text
+            // that does not parse throws.
             set {
 
-               if (value == null) {
+               if (string.IsNullOrEmpty(value)) {
 
                   this.RFVersion = null;
 
@@ -763,9 +763,9 @@ namespace Lorletor.SI.Config {
          /// Builds a device object from the stored Type byte. failAction decides what
          /// Device.sCreate does when the type is not recognized.
          /// </summary>
-         public Device CreateDeviceType(Device.FAILACTION failAction) {
+         public Lorletor.Devices.Common.Device CreateDeviceType(Lorletor.Devices.Common.Device.FAILACTION failAction) {
 
-            return Device.sCreate (typeof(FireDevice), this.Type, failAction);
+            return Lorletor.Devices.Common.Device.sCreate (typeof(Lorletor.Devices.Fire.FireDevice), this.Type, failAction);
 
          }
 

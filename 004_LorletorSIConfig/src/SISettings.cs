@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Lorletor.Utils;
-using Lorletor.Utils.Data;
 using System.Windows.Media;
 using Lorletor.SI.Config.Properties;
 using System.ComponentModel;
@@ -29,7 +28,7 @@ namespace Lorletor.SI.Config
 			// Without a version this serialises as an empty string, and on load that is treated
 			// like a missing version.
 			get { return FileVersion != null ? FileVersion.ToString() : string.Empty; }
-			set { FileVersion = new Version(value ?? string.Empty); }
+			set { FileVersion = string.IsNullOrEmpty(value) ? null : new Version(value); }
 		}
 
 		#endregion
@@ -366,7 +365,7 @@ namespace Lorletor.SI.Config
 				foreach (ISettings e in base.xEnumerateSubSettings())
 					yield return e;
 
-				foreach (ISettings e in Buildings.sSafeEnumerate())
+				foreach (ISettings e in Settings.sSafeEnumerate(Buildings))
 					yield return e;
 			}
 			#endregion
@@ -527,7 +526,7 @@ namespace Lorletor.SI.Config
 				foreach (ISettings e in base.xEnumerateSubSettings())
 					yield return e;
 
-				foreach (ISettings e in Floors.sSafeEnumerate())
+				foreach (ISettings e in Settings.sSafeEnumerate(Floors))
 					yield return e;
 			}
 
@@ -677,10 +676,10 @@ namespace Lorletor.SI.Config
 				foreach (ISettings e in base.xEnumerateSubSettings())
 					yield return e;
 
-				foreach (ISettings e in Sections.sSafeEnumerate())
+				foreach (ISettings e in Settings.sSafeEnumerate(Sections))
 					yield return e;
 
-				foreach (ISettings e in Devices.sSafeEnumerate())
+				foreach (ISettings e in Settings.sSafeEnumerate(Devices))
 					yield return e;
 			}
 			#endregion
@@ -861,12 +860,12 @@ namespace Lorletor.SI.Config
 				yield return sub;
 
 			//enumerate settings lists
-			foreach (ISettings sub in FireSites.sSafeEnumerate())
+			foreach (ISettings sub in Settings.sSafeEnumerate(FireSites))
 				yield return sub;
 
 			// Emergency-check sites follow the fire sites, matching the order used in
 			// EnumerateSites.
-			foreach (ISettings sub in ECSites.sSafeEnumerate())
+			foreach (ISettings sub in Settings.sSafeEnumerate(ECSites))
 				yield return sub;
 		}
 
@@ -880,6 +879,20 @@ namespace Lorletor.SI.Config
 			// Runs after every load, so the object in memory can hold fewer or reordered site
 			// entries than the file it came from.
 			SortAndRemoveDuplicates();
+		}
+
+		/// <summary>
+		/// Each site's grid map is applied after the whole tree is processed, once its panels
+		/// have their IDs, zones and zone groups. Applying replaces the panels with copies, so the
+		/// parent links are rebuilt afterwards.
+		/// </summary>
+		public override void PostLoadProcessing()
+		{
+			base.PostLoadProcessing();
+
+			foreach (FireSite site in FireSites)
+				FireGridMap.sApplyMapIfPos(site);
+			BuildParentTree();
 		}
 
 		#endregion

@@ -230,7 +230,7 @@ namespace Lorletor.SI.Config
                             outputOnPanel.Output.CreateMissingStages();
 
                             FireOutputStage outputStage = outputOnPanel.Output.Stages[0];
-                            outputStage.Trigger = (int)FireTrigger.Zone;
+                            outputStage.Trigger = (int)FireOutputStage.TRIGGER.Zones;
                             outputStage.Delay = output.OutputStageMode.Delay;
 
                             int rawZone = FirePanel.sCalculateRawZone(outputOnPanel.Panel.ZoneBaseAddress, allocationZone);
@@ -300,7 +300,7 @@ namespace Lorletor.SI.Config
                             FireGridMapLink link = stageLinkGroups[stage].Link;
 
                             FireOutputStage outputStage = outputOnPanel.Output.Stages[stage];
-                            outputStage.Trigger = (int)FireTrigger.Zone;
+                            outputStage.Trigger = (int)FireOutputStage.TRIGGER.Zones;
 
                             // Only the first stage carries the output set's delay, and a delay
                             // cannot be combined with Type C dependency.
@@ -318,7 +318,7 @@ namespace Lorletor.SI.Config
 
                             // RingFire 250 panels take the continuous/pulsed choice from StageRF;
                             // other panels from Stage.
-                            if (outputOnPanel.Panel.TypeID == (int)PanelTypes.RingFire250)
+                            if (outputOnPanel.Panel.TypeID == (int)Lorletor.Panels.FireAll.FirePanel.PANELTYPE.RingFire250)
                             {
                                 outputStage.Continuous = link.StageRF.Continuous;
                             }

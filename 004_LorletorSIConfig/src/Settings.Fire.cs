@@ -546,10 +546,9 @@ namespace Lorletor.SI.Config
                 if (!this.OutputSets.IsIDValid)
                     this.OutputSets.CreateAllNewIDs();
 
-                // Links are cleaned against the sets before the map is applied, so the map only
-                // uses devices still present.
+                // Links are cleaned against the sets before the map is applied (by SISettings, once
+                // the panels are processed), so the map only uses devices still present.
                 this.GridMap.CleanupLinks(this.InputSets, this.OutputSets);
-                FireGridMap.sApplyMapIfPos(this);
             }
             #endregion
         }

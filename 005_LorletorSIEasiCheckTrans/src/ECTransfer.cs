@@ -148,7 +148,7 @@ namespace Lorletor.SI.EasiCheckTrans
                 {
                     this.xSendAck(num4);
                 }
-                if (num4 != packet1.Data[packet1.Data.Length - 1])
+                if ((packet1.Data.Length == 0) || (num4 != packet1.Data[packet1.Data.Length - 1]))
                 {
                     this.mCtrl.RecordDone(Resources.CheckSumFailure, false);
                     continue;

@@ -153,6 +153,8 @@ namespace Lorletor.SI.EasiCheckTrans
         // other loop number create that loop when they arrive.
         for (int loopNum = 1; loopNum <= panel.MaxLoops; loopNum++)
         {
+          if (mRecvSettings.FindLoop(loopNum) != null)
+            continue;
           SISettings.ECLoop loop = new SISettings.ECLoop();
           loop.CreateAllNewIDs();
           loop.Number = loopNum;
@@ -471,8 +473,7 @@ namespace Lorletor.SI.EasiCheckTrans
         data.Add((byte)loop);
         data.Add((byte)device.Address);
         data.Add((byte)device.ZoneNumber);
-        data.Add((byte)(device.CellTypeID & 0x7));
-        data.Add((byte)((device.Cells & 0xf) << 4));
+        data.Add((byte)((device.CellTypeID & 0x7) | ((device.Cells & 0xf) << 4)));
         data.Add((byte)((device.Power / 10) & 0xff));
         xEncodeString(data, 32, device.Text);
         data.Add((byte)device.TypeID);

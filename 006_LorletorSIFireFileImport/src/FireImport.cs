@@ -6,7 +6,7 @@ using System.Text;
 using Lorletor.Devices.Common;
 using Lorletor.Devices.Fire;
 using Lorletor.SI.Config;
-using Lorletor.SI.Config.SISettings;
+using static Lorletor.SI.Config.SISettings;
 using Lorletor.Utils;
 using Device = Lorletor.Devices.Common.Device;
 using FireDevice = Lorletor.SI.Config.SISettings.FireDevice;
@@ -299,9 +299,7 @@ namespace Lorletor.SI.FireFileImport
                         output.Delay = xReadInt32(rdr, "DelayValue");
                         output.DependencyTypeC = xReadBool(rdr, "Coincidence");
                         output.DoubleKnock = xReadBool(rdr, "DoubleKnock");
-                        // The MCPOverride value is read from the "Delay" column, while the delay
-                        // time itself comes from "DelayValue".
-                        output.MCPOverride = xReadBool(rdr, "Delay");
+                        output.MCPOverride = xReadBool(rdr, "DelayOverride");
                         output.Type = xReadInt32(rdr, "PanelOutputTypeID");
 
                         if (xReadBool(rdr, "byZone") == true)
@@ -764,9 +762,7 @@ namespace Lorletor.SI.FireFileImport
 
                         stage.Continuous = xReadBool(rdr, "Continuous");
                         stage.Delay = xReadInt32(rdr, "DelayValue");
-                        // DependencyTypeC is read from the DayNight column, while for panel
-                        // outputs it comes from Coincidence.
-                        stage.DependencyTypeC = xReadBool(rdr, "DayNight");
+                        stage.DependencyTypeC = xReadBool(rdr, "Coincidence");
                         stage.DoubleKnock = xReadBool(rdr, "DoubleKnock");
                         stage.MCPOverride = xReadBool(rdr, "DelayOverride");
                         stage.Number = xReadInt32(rdr, "Stage");

@@ -340,7 +340,7 @@ namespace Lorletor.SI.FireTrans
 			{
 				xResetCRC32();
 
-				mCtrl.RecordTry(Properties.Resources.RetrPacketSizes);
+				mCtrl.RecordTry(Properties.Resources.RetrPacketSizes, true);
 				mCtrl.StartNextStage(1);
 				byte[] data = xRecvAndChecksum(16);
 
@@ -361,7 +361,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetPanelAttributes()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrPanelAttr);
+				mCtrl.RecordTry(Properties.Resources.RetrPanelAttr, true);
 				mCtrl.StartNextStage(1);
 				byte[] data = xRecvAndChecksum(mTranPanel.PanelPacketSize);
 
@@ -392,13 +392,11 @@ namespace Lorletor.SI.FireTrans
 					mRecvSettings.RFOffsetCalibrationFreq = Convert.ToInt16(data[66]);
 					mRecvSettings.RFOffsetCalibrationRSSI = Convert.ToInt16(data[67]);
 				}
-
-				xSendResult(RESULTCODE.OK);
 			}
 
 			private void xGetZones()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrZones);
+				mCtrl.RecordTry(Properties.Resources.RetrZones, true);
 				mCtrl.StartNextStage(mTranPanel.ZoneCount);
 
 				for (byte i = 0; i < mTranPanel.ZoneCount; i++)
@@ -425,7 +423,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetLoops()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrLoops);
+				mCtrl.RecordTry(Properties.Resources.RetrLoops, true);
 				mCtrl.StartNextStage(mTranPanel.LoopCount);
 
 				for (byte i = 0; i < mTranPanel.LoopCount; i++)
@@ -456,7 +454,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalAddresses += o.AddressCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrDevices);
+				mCtrl.RecordTry(Properties.Resources.RetrDevices, true);
 				mCtrl.StartNextStage(totalAddresses);
 
 				for (int i = 0; i < totalAddresses; i++)
@@ -473,7 +471,7 @@ namespace Lorletor.SI.FireTrans
 						if (typeID >= 28 && typeID <= 31) typeID += 4;
 						Device dType = xGetDevice(typeID);
 						// The zone is sent zero-based and stored one-based, so wire 0 becomes zone
-						// 1. The send side writes ZoneNumber without subtracting 1.
+						// 1.
 						FireDevice f = l.AddDevice(data[0], Convert.ToByte(data[1] + 1), mTranPanel.Encoding.GetString(data, 5, xLengthToNull(data, 5)).Trim(), dType, typeID) as FireDevice;
 						if (f.Sounder != null && dType is ISounderType)
 						{
@@ -513,7 +511,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalInputs += o.InputCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrInputs);
+				mCtrl.RecordTry(Properties.Resources.RetrInputs, true);
 				mCtrl.StartNextStage(totalInputs);
 
 
@@ -568,7 +566,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalIsolates += o.IsolateCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrIsolateLists);
+				mCtrl.RecordTry(Properties.Resources.RetrIsolateLists, true);
 				mCtrl.StartNextStage(totalIsolates);
 
 				for (int i = 0; i < totalIsolates; i++)
@@ -620,7 +618,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalOutputs += o.OutputCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrOutputs);
+				mCtrl.RecordTry(Properties.Resources.RetrOutputs, true);
 				mCtrl.StartNextStage(totalOutputs);
 
 				for (int i = 0; i < totalOutputs; i++)
@@ -711,7 +709,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetPanelIO()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrPanelIOs);
+				mCtrl.RecordTry(Properties.Resources.RetrPanelIOs, true);
 				mCtrl.StartNextStage(1);
 				byte[] ioBytes = xRecvAndChecksum(2);
 
@@ -724,7 +722,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetPanelOutputs()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrPanelOutputs);
+				mCtrl.RecordTry(Properties.Resources.RetrPanelOutputs, true);
 				mCtrl.StartNextStage(mTranPanel.OutputCount);
 
 				for(int i = 0; i < mTranPanel.OutputCount; i++)
@@ -863,7 +861,7 @@ namespace Lorletor.SI.FireTrans
             
 			private void xGetPanelInputs()
 			{
-                mCtrl.RecordTry(Properties.Resources.RetrPanelInputs);
+                mCtrl.RecordTry(Properties.Resources.RetrPanelInputs, true);
                 mCtrl.StartNextStage(mTranPanel.InputCount);
 
                 for (int i = 0; i < mTranPanel.InputCount; i++)
@@ -891,11 +889,18 @@ namespace Lorletor.SI.FireTrans
 					for (int j = 0; j < 8; j++)
 					{
 						AllocatedEntry fae = new AllocatedEntry();
-						fae.Address = Convert.ToInt32(data[j * 2 + 2]);
-						fae.Loop = Convert.ToInt32(data[j * 2 + 3]);
+						// As on send, trigger 5 gives address/loop pairs and any other trigger
+						// zones.
+						if (fp.Trigger == 5)
+						{
+							fae.Address = Convert.ToInt32(data[j * 2 + 2]);
+							fae.Loop = Convert.ToInt32(data[j * 2 + 3]);
+						}
+						else
+							fae.Zone = Convert.ToInt32(data[j * 2 + 2]);
 
-						// Address 0 and 255 are empty slots in the 8 address/loop pairs.
-						if (fae.Address != 0 && fae.Address != 255)
+						// 0 and 255 are empty slots in the 8 pairs.
+						if (fae.Address + fae.Zone != 0 && fae.Address + fae.Zone != 255)
 							fp.Allocated.Add(fae);
 					}
 
@@ -939,7 +944,7 @@ namespace Lorletor.SI.FireTrans
 					
 					if (contextID == 5)
 					{
-						mCtrl.RecordTry(Properties.Resources.RetrZoneGroups);
+						mCtrl.RecordTry(Properties.Resources.RetrZoneGroups, true);
 						mCtrl.StartNextStage(250);
 					}
 					xRecvByte();
@@ -1188,7 +1193,7 @@ namespace Lorletor.SI.FireTrans
 				mTranPanel.PanelPacketSize = 68;
 				mTranPanel.IsolatePacketSize = 11;
 
-				mCtrl.RecordTry(Properties.Resources.SendPacketSizes);
+				mCtrl.RecordTry(Properties.Resources.SendPacketSizes, true);
 				mCtrl.StartNextStage(1);
 				BitConverter.GetBytes(mTranPanel.ZonePacketSize).CopyTo(data, 0);
 				BitConverter.GetBytes(mTranPanel.DevicePacketSize).CopyTo(data, 2);
@@ -1202,7 +1207,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelAttributes()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelAttr);
+				mCtrl.RecordTry(Properties.Resources.SendPanelAttr, true);
 				mCtrl.StartNextStage(1);
 				byte[] data = new byte[mTranPanel.PanelPacketSize];
 
@@ -1236,7 +1241,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendZones()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendZones);
+				mCtrl.RecordTry(Properties.Resources.SendZones, true);
 				mCtrl.StartNextStage(mTranPanel.ZoneCount);
 
 				foreach (FireZone fz in mTranPanel.Panel.EnumerateFireZones(true))
@@ -1254,7 +1259,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendLoops()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendLoops);
+				mCtrl.RecordTry(Properties.Resources.SendLoops, true);
 				mCtrl.StartNextStage(mTranPanel.LoopCount);
 
 				foreach (var o in mTranLoops.OrderBy(r => r.Loop.Number))
@@ -1279,7 +1284,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalAddresses += o.AddressCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendDevices);
+				mCtrl.RecordTry(Properties.Resources.SendDevices, true);
 				mCtrl.StartNextStage(totalAddresses);
 
 				foreach (FireLoop l in this.mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1290,7 +1295,7 @@ namespace Lorletor.SI.FireTrans
 						byte[] data = new byte[mTranPanel.DevicePacketSize];
 
 						data[0] = Convert.ToByte(fd.Address);
-						data[1] = Convert.ToByte(fd.ZoneNumber);
+						data[1] = Convert.ToByte(fd.ZoneNumber - 1);
 						data[2] = Convert.ToByte(l.Number);
 						data[3] = Convert.ToByte(fd.TypeID);
 						// This is the reverse of the 28–31 to 32–35 remap done on receive. Panel
@@ -1342,7 +1347,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalInputs += o.InputCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendInputs);
+				mCtrl.RecordTry(Properties.Resources.SendInputs, true);
 				mCtrl.StartNextStage(totalInputs);
 
 				foreach (FireLoop l in mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1377,7 +1382,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalIsolates += o.IsolateCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendIsolateLists);
+				mCtrl.RecordTry(Properties.Resources.SendIsolateLists, true);
 				mCtrl.StartNextStage(totalIsolates);
 
 				foreach (FireLoop l in mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1422,7 +1427,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalOutputs += o.OutputCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendOutputs);
+				mCtrl.RecordTry(Properties.Resources.SendOutputs, true);
 				mCtrl.StartNextStage(totalOutputs);
 
 				foreach (FireLoop l in mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1487,7 +1492,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelOutputs()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelOutputs);
+				mCtrl.RecordTry(Properties.Resources.SendPanelOutputs, true);
 				mCtrl.StartNextStage(mTranPanel.OutputCount);
 
 				if (mTranPanel.Panel.Outputs.Count > 0)
@@ -1531,7 +1536,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelInputs()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelInputs);
+				mCtrl.RecordTry(Properties.Resources.SendPanelInputs, true);
 				mCtrl.StartNextStage(mTranPanel.InputCount);
 
 				if (mTranPanel.Panel.Inputs.Count > 0)
@@ -1567,7 +1572,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendZoneGroups()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendZoneGroups);
+				mCtrl.RecordTry(Properties.Resources.SendZoneGroups, true);
 				mCtrl.StartNextStage(mTranPanel.Panel.ZoneGroups.Groups.Count);
 
 				if (mTranPanel.Panel.ZoneGroups.Groups.Count > 0 && xOfferContext(5, true))
@@ -1596,7 +1601,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendZoneBaseAddresses()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendZoneBaseAddr);
+				mCtrl.RecordTry(Properties.Resources.SendZoneBaseAddr, true);
 				mCtrl.StartNextStage(mSiteSettings.Panels.Count);
 
 				if (xOfferContext(6, true))
@@ -1620,7 +1625,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelData()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelData);
+				mCtrl.RecordTry(Properties.Resources.SendPanelData, true);
 				mCtrl.StartNextStage(mTranPanel.Panel.Data.Count);
 
 				byte lastContext = 0;
@@ -1659,7 +1664,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (FirePanelOutput fp in mTranPanel.Panel.Outputs)
 					if (fp.Type == 0xFFFF01) { iULOutputCount++; }
 
-				mCtrl.RecordTry(Properties.Resources.SendPanelULRelays);
+				mCtrl.RecordTry(Properties.Resources.SendPanelULRelays, true);
 				mCtrl.StartNextStage(iULOutputCount);
 
 				if (iULOutputCount > 0)
@@ -1696,7 +1701,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (FirePanelOutput fp in mTranPanel.Panel.Outputs)
 					if (fp.Type == 0xFFFF00) { iULOutputCount++; }
 
-				mCtrl.RecordTry(Properties.Resources.SendPanelULNACs);
+				mCtrl.RecordTry(Properties.Resources.SendPanelULNACs, true);
 				mCtrl.StartNextStage(iULOutputCount);
 
 				if (iULOutputCount > 0)
@@ -1730,7 +1735,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (FirePanelOutput fp in mTranPanel.Panel.Outputs)
 					if (fp.Type == 0xFFFF00) { iULOutputCount++; }
 
-				mCtrl.RecordTry(Properties.Resources.SendPanelULCadences);
+				mCtrl.RecordTry(Properties.Resources.SendPanelULCadences, true);
 				mCtrl.StartNextStage(1);
 
 				if (iULOutputCount > 0)

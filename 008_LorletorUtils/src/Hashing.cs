@@ -115,7 +115,7 @@ namespace Lorletor.Utils
 
 		public static int sGenHashCode(params long[] vals)
 		{
-			long hash = 0;
+			long hash = 1;
 			foreach(long v in vals)
 			{
 				if(v == 0)
@@ -127,7 +127,7 @@ namespace Lorletor.Utils
 		}
 		public static int sGenHashCode(params int[] vals)
 		{
-			int hash = 0;
+			int hash = 1;
 			foreach(int v in vals)
 			{
 				if(v == 0)

@@ -62,6 +62,14 @@ namespace Lorletor.Utils
         void WriteLogEvent(string format, params object[] args);
     }
 
+    public interface IThreadSafe
+    {
+    }
+
+    public class Feature<T>
+    {
+    }
+
     public interface IHaveExtraFeatures<T>
     {
         List<Feature<T>> Features();

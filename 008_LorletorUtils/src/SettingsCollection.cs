@@ -20,7 +20,7 @@ namespace Lorletor.Utils
         /// <summary>
         /// Returns a copy of the range.
         /// </summary>
-        public static IEnumerable<T> sCopyRange<T>(IEnumerable<T> range) where T : class, ISettings
+        public static IEnumerable<T> sCopyRange<T>(this IEnumerable<T> range) where T : class, ISettings
         {
             // Wraps the range in a SettingsList and returns its deep copy, so items are copied
             // through sSafeCopy.

@@ -478,9 +478,7 @@ namespace Lorletor.Utils
 
         public virtual void Save()
         {
-            // Passing null makes the next call dereference a null path, so this overload never
-            // reaches a real save.
-            Save((string)null, null);
+            Save(SaveLocation, null);
         }
         public virtual void Save(ProgressEvent onProgress)
         {

@@ -433,6 +433,14 @@ namespace Lorletor.Utils
         }
 
         /// <summary>
+        /// Whether two file extensions are the same, ignoring case and a leading dot.
+        /// </summary>
+        public static bool sIsSameExtension(this string ext, string rhs)
+        {
+            return (ext ?? string.Empty).TrimStart('.').EqualsI((rhs ?? string.Empty).TrimStart('.'));
+        }
+
+        /// <summary>
         /// Generate a random string with the specified characters. Passing a zero length
         /// returns empty; passing an empty sourceChars throws an ArgumentException.
         /// </summary>

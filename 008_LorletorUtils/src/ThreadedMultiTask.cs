@@ -1,8 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
-using Lorletor.Utils.Data;
-using Lorletor.Utils.Logging;
 using System.IO.Ports;
 using System.Linq;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using Lorletor.Utils.DGVDataSource;
 
 namespace Lorletor.Utils
 {

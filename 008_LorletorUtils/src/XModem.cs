@@ -79,7 +79,7 @@ namespace Lorletor.Utils
             mCtrl.RecordTry( Title, true );
 
             // 'C' asks the sender to use CRC mode rather than the arithmetic checksum.
-            xSendByte( 'C' );
+            xSendByte( (byte)'C' );
 
             int packetCount = 1;
             int expectedPkt = 1;            
@@ -127,7 +127,7 @@ namespace Lorletor.Utils
                 {
                     // NAK (0x15) asks for a resend; more than 10 bad packets in a row aborts the
                     // transfer.
-                    xSendByte( '\x15' );
+                    xSendByte( 0x15 );
 
                     if( ++inPacketErrCount > 10 )
                         throw new Exception( Resources.LogDownloadCorrupted );
@@ -153,21 +153,21 @@ namespace Lorletor.Utils
                 {
                     for( int i = 0; i < 10; ++i )
                     {
-                        xSendByte( '\x15' );
+                        xSendByte( 0x15 );
                     }
 
                     throw new Exception( Resources.LogDownloadCorrupted );
                 }
 
                 // ACK (0x06); the counters advance even for a repeated block.
-                xSendByte( '\x06' );
+                xSendByte( 0x06 );
                 ++packetCount;
                 ++expectedPkt;
             }
 
             // Acknowledges the EOT. The last block's padding is kept, so the data length is always
             // a multiple of 128.
-            xSendByte( '\x06' );   
+            xSendByte( 0x06 );   
             mCtrl.RecordResultSuccess( mFile );
         }
 

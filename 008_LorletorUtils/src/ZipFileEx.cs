@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Ionic.Zip;
 
@@ -20,6 +21,14 @@ namespace Lorletor.Utils
             // Adds UncompressedSize over all entries, directories included, and an empty archive
             // gives 0.
             return o.Entries.Sum( r => { return r.UncompressedSize; } );
+        }
+
+        /// <summary>
+        /// For using blocks: disposing the result disposes the archive.
+        /// </summary>
+        public static IDisposable sUsing( this ZipFile o )
+        {
+            return o;
         }
     }
 }

@@ -76,7 +76,6 @@ namespace Lorletor.LoopTester
 			this.grpOkRange.Controls.Add(this.lblOMax);
 			this.grpOkRange.Controls.Add(this.numOkMin);
 			this.grpOkRange.Controls.Add(this.lblOMin);
-			this.grpOkRange.Controls.Add(this.chkOK);
 			this.grpOkRange.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.grpOkRange.Name = "grpOkRange";
 			this.grpOkRange.TabStop = false;
@@ -111,7 +110,6 @@ namespace Lorletor.LoopTester
 			this.grpPreAlarmRange.Controls.Add(this.lblPMin);
 			this.grpPreAlarmRange.Controls.Add(this.numPreAlarmMax);
 			this.grpPreAlarmRange.Controls.Add(this.lblPMax);
-			this.grpPreAlarmRange.Controls.Add(this.chkPreAlarm);
 			this.grpPreAlarmRange.Controls.Add(this.numPreAlarmMin);
 			this.grpPreAlarmRange.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.grpPreAlarmRange.Name = "grpPreAlarmRange";
@@ -145,7 +143,6 @@ namespace Lorletor.LoopTester
 			// 
 			resources.ApplyResources(this.grpAlarmRange, "grpAlarmRange");
 			this.grpAlarmRange.Controls.Add(this.numAlarmMax);
-			this.grpAlarmRange.Controls.Add(this.chkAlarm);
 			this.grpAlarmRange.Controls.Add(this.lblAMax);
 			this.grpAlarmRange.Controls.Add(this.numAlarmMin);
 			this.grpAlarmRange.Controls.Add(this.lblAMin);
@@ -189,6 +186,10 @@ namespace Lorletor.LoopTester
 			this.AcceptButton = this.btnDone;
 			resources.ApplyResources(this, "$this");
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			// The tick boxes lie on the form, over their groups, so a disabled group leaves its box usable.
+			this.Controls.Add(this.chkOK);
+			this.Controls.Add(this.chkPreAlarm);
+			this.Controls.Add(this.chkAlarm);
 			this.Controls.Add(this.btnDone);
 			this.Controls.Add(this.grpAlarmRange);
 			this.Controls.Add(this.grpPreAlarmRange);

@@ -47,11 +47,16 @@ namespace Lorletor.LoopTester
 		}
 
 		/// <summary>
-		/// May run off the UI thread when the LED event fires. Text and tooltip changes then go
-		/// through BeginInvoke, which queues them and returns at once.
+		/// May run off the UI thread when the LED event fires. It then queues itself on the UI
+		/// thread through BeginInvoke and returns at once.
 		/// </summary>
 		public void UpdateFromDevice ()
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new MethodInvoker(UpdateFromDevice));
+				return;
+			}
 			try
 			{
 				if (lblAnalogValues.InvokeRequired)

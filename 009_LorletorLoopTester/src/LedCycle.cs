@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Lorletor.Devices.Common;
-using Lorletor.Devices.Common.LoopConnector;
+using static Lorletor.Devices.Common.LoopConnector;
 using System.Threading;
 
 namespace Lorletor.LoopTester

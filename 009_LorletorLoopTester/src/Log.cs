@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Lorletor.Devices.Common.LoopConnector;
+using static Lorletor.Devices.Common.LoopConnector;
 using Lorletor.Devices.Common;
 
 namespace Lorletor.LoopTester

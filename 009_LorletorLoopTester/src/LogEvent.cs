@@ -1,5 +1,5 @@
 using System;
-using Lorletor.Devices.Common.LoopConnector;
+using static Lorletor.Devices.Common.LoopConnector;
 using Lorletor.Devices.Common;
 
 namespace Lorletor.LoopTester

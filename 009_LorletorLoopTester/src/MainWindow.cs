@@ -11,12 +11,10 @@ using Lorletor.Devices.EasiCheck;
 using System.Threading;
 using System.ComponentModel;
 using Lorletor.SI.Config;
-using Lorletor.Utils.Device;
 using Lorletor.Utils;
-using Lorletor.SI.Config.SanityTests;
+using static Lorletor.SI.Config.SanityTests;
 using Lorletor.SI.FireFileImport;
 using System.Collections.Specialized;
-using Lorletor.SI.Config.Configurations;
 using Lorletor.SI.EasiCheckTrans;
 using System.Linq;
 using Lorletor.Utils;
@@ -119,7 +117,7 @@ namespace Lorletor.LoopTester
 				mnu.Tag = conn;
 				mnu.Click += new System.EventHandler( processSelectedConnector );
 				connectToToolStripMenuItem.DropDownItems.Add( mnu );
-				if( Properties.Settings.Default.LoopType.Equals( conn.DisplayName ) )
+				if( Properties.Settings.Default.LoopType.Equals( conn.type.Name ) )
 					mSelectedConnector = conn;
 			}
 		}
@@ -385,7 +383,7 @@ namespace Lorletor.LoopTester
 		{
 			using( var dlg = new SaveFileDialog() )
 			{
-				dlg.Filter = Properties.Messages.HtmlSaveFileFilter + "|*.html";
+				dlg.Filter = Properties.Messages.HtmlSaveFileFilter;
 				dlg.DefaultExt = "html";
 				if( dlg.ShowDialog( this ) == DialogResult.OK )
 				{
@@ -434,7 +432,7 @@ namespace Lorletor.LoopTester
 			if( ld != null )
 			{
 				if( ld.Connected )
-					AppendTextToEventHistory( String.Format( Properties.Messages.Disconnecting, ld.ConnectTarget ) );
+					AppendTextToEventHistory( String.Format( Properties.Messages.Disconnecting, new ConnectorListItem( ld.GetType() ).DisplayName, ld.ConnectTarget ) );
 				ld.Disconnect();
 				gridDevices_Controls_Clear();
 			}
@@ -844,9 +842,9 @@ namespace Lorletor.LoopTester
 		{
 			try
 			{
-				AppendTextToEventHistory( String.Format( Properties.Messages.AttemptingToConnect, ld.ConnectTarget ) );
+				AppendTextToEventHistory( String.Format( Properties.Messages.AttemptingToConnect, new ConnectorListItem( ld.GetType() ).DisplayName, ld.ConnectTarget ) );
 				ld.Connect( this );
-				AppendTextToEventHistory( String.Format( Properties.Messages.ConnectedTo, ld.ConnectTarget ) );
+				AppendTextToEventHistory( String.Format( Properties.Messages.ConnectedTo, new ConnectorListItem( ld.GetType() ).DisplayName, ld.ConnectTarget ) );
 			}
 			catch( Exception x )
 			{
@@ -1123,6 +1121,13 @@ namespace Lorletor.LoopTester
 
 		private void dualAddressFound( Device d )
 		{
+			// Raised by the driver's read on a worker thread; the questions are asked on the UI
+			// thread once the read has let go of the port.
+			if( InvokeRequired )
+			{
+				BeginInvoke( (MethodInvoker)( () => dualAddressFound( d ) ) );
+				return;
+			}
 			var dv = xGetDeviceView( d );
 			if( dv == null )
 				return;

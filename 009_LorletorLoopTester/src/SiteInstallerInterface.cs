@@ -4,12 +4,14 @@ using System.Linq;
 using System.Windows.Forms;
 using Lorletor.Utils;
 using Lorletor.Devices.Common;
-using Lorletor.SI.Config.SISettings;
-using Lorletor.SI.Config.SanityTests;
+using static Lorletor.SI.Config.SISettings;
+using static Lorletor.SI.Config.SanityTests;
 using Lorletor.SI.FireTrans;
 using Lorletor.SI.FireFileImport;
 using Lorletor.SI.EasiCheckTrans;
 using Lorletor.Panels.FireAll;
+using Panel = Lorletor.SI.Config.SISettings.Panel;
+using FirePanel = Lorletor.SI.Config.SISettings.FirePanel;
 
 namespace Lorletor.LoopTester
 	{

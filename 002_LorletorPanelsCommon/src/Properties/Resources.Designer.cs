@@ -249,6 +249,24 @@ namespace Lorletor.Panels.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to DF6000.
+        /// </summary>
+        internal static string DF6000 {
+            get {
+                return ResourceManager.GetString("DF6000", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Addressable fire panel..
+        /// </summary>
+        internal static string DF6000Description {
+            get {
+                return ResourceManager.GetString("DF6000Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to DF6000 network.
         /// </summary>
         internal static string DF6000NetKit {
@@ -281,6 +299,24 @@ namespace Lorletor.Panels.Common.Properties {
         internal static string DNumber {
             get {
                 return ResourceManager.GetString("DNumber", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EasiCheck.
+        /// </summary>
+        internal static string EasiCheck {
+            get {
+                return ResourceManager.GetString("EasiCheck", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Emergency lighting test panel..
+        /// </summary>
+        internal static string EasiCheckDescription {
+            get {
+                return ResourceManager.GetString("EasiCheckDescription", resourceCulture);
             }
         }
         
@@ -710,6 +746,15 @@ namespace Lorletor.Panels.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to NuGelec.
+        /// </summary>
+        internal static string Nugelec {
+            get {
+                return ResourceManager.GetString("Nugelec", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Quadanix.
         /// </summary>
         internal static string Quadanix {
@@ -1092,6 +1137,24 @@ namespace Lorletor.Panels.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to RF Panel.
+        /// </summary>
+        internal static string RF_Panel {
+            get {
+                return ResourceManager.GetString("RF_Panel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fire panel with radio devices..
+        /// </summary>
+        internal static string RF_PanelDescription {
+            get {
+                return ResourceManager.GetString("RF_PanelDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to RS485 and FAT.
         /// </summary>
         internal static string RS485AndFAT {
@@ -1106,6 +1169,15 @@ namespace Lorletor.Panels.Common.Properties {
         internal static string ScheduledTest {
             get {
                 return ResourceManager.GetString("ScheduledTest", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sounders Power Supply.
+        /// </summary>
+        internal static string SoundersPowerSupply {
+            get {
+                return ResourceManager.GetString("SoundersPowerSupply", resourceCulture);
             }
         }
         
@@ -1191,6 +1263,15 @@ namespace Lorletor.Panels.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to {0} {1}.
+        /// </summary>
+        internal static string TextSpaceNumber {
+            get {
+                return ResourceManager.GetString("TextSpaceNumber", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Time.
         /// </summary>
         internal static string Time {
@@ -1205,6 +1286,24 @@ namespace Lorletor.Panels.Common.Properties {
         internal static string Type {
             get {
                 return ResourceManager.GetString("Type", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to UL Relay.
+        /// </summary>
+        internal static string UL300M {
+            get {
+                return ResourceManager.GetString("UL300M", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to UL NAC.
+        /// </summary>
+        internal static string ULPremier {
+            get {
+                return ResourceManager.GetString("ULPremier", resourceCulture);
             }
         }
         

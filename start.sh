@@ -1,0 +1,44 @@
+#!/usr/bin/env bash
+# Starts the loop tester with a simulated LP800 (stubs/lp800sim.py): builds the program if needed,
+# starts the simulator on a pseudo-terminal linked at $LP800_LINK (default /dev/ttyUSB-lp800, a
+# name Mono's port list offers), then the program under Mono with the pty shim preloaded, under
+# Xvfb when there is no display. The simulator stops when the program ends.
+#
+#   ./start.sh [TYPE[:AV0[:AV1]] ...] [--dual N] [--original] [/branding:NAME]
+#
+# The arguments give the simulated loop, one device each in loop order (see stubs/lp800sim.py);
+# with none, a small fire loop. Arguments starting with / go to the program.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+exe=009_LorletorLoopTester/src/bin/Debug/LoopTester.exe
+shim=stubs/obj/libptyshim.so
+link=${LP800_LINK:-/dev/ttyUSB-lp800}
+
+sim=() prog=()
+for a in "$@"; do
+  case "$a" in /*) prog+=("$a") ;; *) sim+=("$a") ;; esac
+done
+[ ${#sim[@]} -gt 0 ] || sim=(1:25 2:30 3:28 4:16 1:60)
+
+if [ ! -f "$exe" ] || [ -n "$(find . -path ./tests -prune -o \( -name '*.cs' -o -name '*.csproj' -o -name '*.resx' -o -name '*.py' \) -newer "$exe" -print -quit)" ]; then
+  dotnet build 009_LorletorLoopTester/src/LoopTester.csproj -nologo -v q
+fi
+if [ ! -f "$shim" ] || [ stubs/ptyshim.c -nt "$shim" ]; then
+  mkdir -p stubs/obj
+  gcc -shared -fPIC -o "$shim" stubs/ptyshim.c -ldl
+fi
+
+rm -f "$link"
+python3 stubs/lp800sim.py --link "$link" "${sim[@]}" &
+simpid=$!
+trap 'kill $simpid 2>/dev/null || true' EXIT
+for _ in $(seq 50); do [ -e "$link" ] && break; sleep 0.1; done
+echo "Simulated LP800 on $link; in the program choose Connection > Connect to > LP800 and that port."
+
+run=(env MONO_IOMAP=all LD_PRELOAD="$PWD/$shim" mono "$exe" "${prog[@]}")
+if [ -z "${DISPLAY:-}" ]; then
+  xvfb-run -a -s "-screen 0 1280x800x24" "${run[@]}"
+else
+  "${run[@]}"
+fi
