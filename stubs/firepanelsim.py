@@ -14,7 +14,7 @@ the checksum of the N-th block (counting from the packet sizes) the first time i
 Run it with the pty shim preloaded into the program, e.g.
   python3 stubs/firepanelsim.py --link /tmp/ttyFirePanel download site.xsi
 """
-import argparse, os, select, struct, sys, time, tty, uuid, zlib, zipfile
+import argparse, os, select, signal, struct, sys, time, tty, uuid, zlib, zipfile
 import xml.etree.ElementTree as ET
 
 OK, FAIL, BADDATA, RESEND = 0x4D, 0x5D, 0x6D, 0x7D
@@ -22,7 +22,11 @@ SIZES = (33, 51, 60, 4, 8, 68, 11)  # zone, device, output, input, loop, panel, 
 TIMEOUT = 5.0
 
 
-class Closed(Exception):
+class Abort(Exception):
+    pass
+
+
+class Timeout(Abort):
     pass
 
 
@@ -50,9 +54,7 @@ class Port:
         if os.path.lexists(link):
             os.remove(link)
         os.symlink(name, link)
-        self.link = link
-        self.crc = 0
-        self.log = []
+        self.crc = 0  # CRC-32 of the blocks accepted since the packet sizes
 
     def wait_open(self):
         """Blocks until the program opens the port (the master stops reporting a hang-up)."""
@@ -68,13 +70,13 @@ class Port:
         while len(buf) < n:
             left = end - time.time()
             if left <= 0 or not select.select([self.master], [], [], left)[0]:
-                raise Closed('timed out waiting for the PC')
+                raise Timeout('timed out waiting for the PC')
             try:
                 chunk = os.read(self.master, n - len(buf))
             except OSError:
                 chunk = b''
             if not chunk:
-                raise Closed('the PC closed the port')
+                raise Abort('the PC closed the port')
             buf += chunk
         return buf
 
@@ -109,14 +111,14 @@ class Sender:
                 self.port.crc = zlib.crc32(data, self.port.crc)
                 return
             if r != RESEND:
-                raise Closed('the PC answered 0x%02X to block %d' % (r, self.count))
+                raise Abort('the PC answered 0x%02X to block %d' % (r, self.count))
             print('resend: block %d' % self.count, flush=True)
-        raise Closed('block %d never accepted' % self.count)
+        raise Abort('block %d never accepted' % self.count)
 
     def expect_ok(self, what):
         r = self.port.read(1)[0]
         if r != OK:
-            raise Closed('the PC answered 0x%02X to %s' % (r, what))
+            raise Abort('the PC answered 0x%02X to %s' % (r, what))
 
     def context(self, ctx, packets):
         self.port.write([ctx, 0])
@@ -139,7 +141,7 @@ def recv_block(port, n):
         port.flush_in()
         port.write([RESEND])
     port.write([FAIL])
-    raise Closed('too many bad blocks')
+    raise Abort('too many bad blocks')
 
 
 def version_block(fw):
@@ -154,7 +156,7 @@ def read_pc_version(port):
             port.write([OK])
             return
         port.write([RESEND])
-    raise Closed('bad version block from the PC')
+    raise Abort('bad version block from the PC')
 
 
 # ---- the panel's side of a download (the PC retrieves) ----
@@ -176,9 +178,8 @@ def download(port, panel, fw, bad_block):
         try:
             if port.read(1, 1.0)[0] == OK:
                 break
-        except Closed as e:
-            if 'closed' in str(e):
-                raise
+        except Timeout:
+            pass
     read_pc_version(port)
     port.crc = 0
     s = Sender(port, bad_block)
@@ -306,18 +307,19 @@ def download(port, panel, fw, bad_block):
 # ---- the panel's side of a send (the PC sends) ----
 
 def receive(port, fw):
+    # Handshake: offer OK once (a repeat would put the PC's version reads out of step), wait for
+    # the PC's OK, give the panel's version, then take the PC's.
+    port.write([OK])
     while True:
-        port.write([OK])
         try:
-            if port.read(1, 2.0)[0] == OK:
+            if port.read(1, 1.0)[0] == OK:
                 break
-        except Closed as e:
-            if 'closed' in str(e):
-                raise
+        except Timeout:
+            pass
     port.write(version_block(fw))
     r = port.read(1)[0]
     if r != OK:
-        raise Closed('the PC answered 0x%02X to the version' % r)
+        raise Abort('the PC answered 0x%02X to the version' % r)
     read_pc_version(port)
     port.crc = 0
 
@@ -408,7 +410,7 @@ def receive(port, fw):
                 panel['inputs'].append(i)
             elif ctx == 4:
                 if struct.unpack('<I', b)[0] != crc:
-                    raise Closed('CRC-32 mismatch: the PC sent %08X, the panel totalled %08X'
+                    raise Abort('CRC-32 mismatch: the PC sent %08X, the panel totalled %08X'
                                  % (struct.unpack('<I', b)[0], crc))
                 print('crc: ok', flush=True)
             elif ctx == 5:
@@ -419,8 +421,6 @@ def receive(port, fw):
                     panel['ZoneBaseAddress'] = b[1] | b[2] << 8
             elif 7 <= ctx <= 9:
                 panel['data'].append({'ContextID': ctx, 'PacketID': pid, 'Data': list(b)})
-            else:
-                panel.setdefault('other', []).append((ctx, pid, b))
 
 
 # ---- the panel model and the site file ----
@@ -615,6 +615,7 @@ def main():
     fw = [int(x) for x in args.firmware.split('.')] + [0, 0]
     panel = load_site(args.file, args.panel) if args.mode == 'download' else None
     port = Port(args.link)
+    signal.signal(signal.SIGTERM, lambda *a: sys.exit(0))  # so the link is removed
     print('ready', flush=True)
     try:
         while True:
@@ -625,7 +626,7 @@ def main():
                 else:
                     save_site(args.file, receive(port, fw))
                 print('done', flush=True)
-            except Closed as e:
+            except Abort as e:
                 print('failed: %s' % e, flush=True)
             # wait for the program to close its end before serving the next transfer
             p = select.poll()

@@ -356,7 +356,6 @@ namespace Lorletor.SI.FireTrans
 				mTranPanel.DownloadSupportsContextOffers = (data[14] & 1) > 0;
 
 				mCtrl.StartNextStep();
-				xSendResult(RESULTCODE.OK);
 			}
 
 			private void xGetPanelAttributes()

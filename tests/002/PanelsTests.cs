@@ -16,7 +16,7 @@ namespace Lorletor.Tests.PanelsCommon
         public PanelsTests()
         {
             // The catalogue scans the assemblies beside the program, as after Manage.Init.
-            Reflection.InitReflection(typeof(Panel).Assembly.Location);
+            Reflection.InitReflection(AppDomain.CurrentDomain.BaseDirectory);
         }
 
         [Fact]
