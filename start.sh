@@ -12,7 +12,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 
 exe=009_LorletorLoopTester/src/bin/Debug/LoopTester.exe
-shim=stubs/obj/libptyshim.so
+shim=stubs/bin/libptyshim.so
 link=${LP800_LINK:-/dev/ttyUSB-lp800}
 
 sim=() prog=()
@@ -25,7 +25,7 @@ if [ ! -f "$exe" ] || [ -n "$(find . -path ./tests -prune -o \( -name '*.cs' -o 
   dotnet build 009_LorletorLoopTester/src/LoopTester.csproj -nologo -v q
 fi
 if [ ! -f "$shim" ] || [ stubs/ptyshim.c -nt "$shim" ]; then
-  mkdir -p stubs/obj
+  mkdir -p stubs/bin
   gcc -shared -fPIC -o "$shim" stubs/ptyshim.c -ldl
 fi
 

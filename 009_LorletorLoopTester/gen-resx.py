@@ -229,11 +229,11 @@ LAYOUT = {
         'pnlDevImage': at(10, 22, 56, 56, tab=0, BackgroundImageLayout='Zoom'),
         'lblAddress': at(76, 28, 176, 16, 'Address', 1),
         'lblType': at(76, 52, 176, 16, 'Type', 2),
-        'btnPrev': at(12, 106, 40, 40, '', 0),
-        'btnRun': at(58, 106, 40, 40, '', 1),
-        'btnNext': at(104, 106, 40, 40, '', 2),
-        'lblDelay': at(154, 108, 120, 13, 'Seconds per device', 5),
-        'numericUpDown1': at(154, 126, 60, 20, tab=3),
+        'btnPrev': at(12, 106, 56, 40, 'Previous', 0),
+        'btnRun': at(74, 106, 56, 40, 'Run', 1),
+        'btnNext': at(136, 106, 56, 40, 'Next', 2),
+        'lblDelay': at(204, 108, 76, 13, 'Seconds', 5),
+        'numericUpDown1': at(204, 126, 60, 20, tab=3),
     },
     'LoopSave': {
         '$this': dict(FORM, ClientSize='420, 398', Text='Save the loop to a site file',
@@ -276,6 +276,11 @@ SOURCES = {
 }
 
 
+# Two texts lost their placeholder in the comments, though every caller passes the number they
+# show (a device's address, a loop's number); without it all devices and loops read alike.
+MENDED = {'AddressNumber': 'Address {0}', 'LoopNumber': 'Loop {0}'}
+
+
 def esc(s):
     return s.replace('&', '&amp;').replace('<', '&lt;').replace('>', '&gt;')
 
@@ -303,7 +308,7 @@ def strings(designer):
         text = re.sub(r'\r?\n[ \t]*///', '\n', m.group(1))
         # the comment of a long text ends in a marker where it was cut off
         text = text.split(' [rest of string was truncated]')[0]
-        yield m.group(2), html.unescape(text)
+        yield m.group(2), MENDED.get(m.group(2), html.unescape(text))
 
 
 def form(name):

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -8,15 +9,16 @@ using Lorletor.Devices.Fire;
 namespace Lorletor.LoopTester
 {
 	/// <summary>
-	/// Edits which analogue values of an enumerating device stand for which state. A value not
-	/// listed is a fault.
+	/// Edits which analogue values of an enumerating device stand for which state, one line a
+	/// value, with an empty line to add one. A line with no state is dropped; a value not listed
+	/// is a fault.
 	/// </summary>
 	public class EnumeratedStates : Form
 	{
 		private static readonly Device.DeviceState[] msStates = { Device.DeviceState.Normal, Device.DeviceState.Warn, Device.DeviceState.DeviceAlarm, Device.DeviceState.Fault };
 
 		private readonly EnumeratingFireDevice mDevice;
-		private readonly DataGridView grid = new DataGridView();
+		private readonly List<KeyValuePair<NumericUpDown, ComboBox>> mLines = new List<KeyValuePair<NumericUpDown, ComboBox>>();
 
 		public EnumeratedStates( EnumeratingFireDevice d )
 		{
@@ -25,38 +27,42 @@ namespace Lorletor.LoopTester
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = MinimizeBox = ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size( 300, 240 );
 
-			grid.SetBounds( 12, 12, 276, 186 );
-			grid.RowHeadersVisible = false;
-			grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
-			grid.Columns.Add( "Value", "Value" );
-			var state = new DataGridViewComboBoxColumn() { HeaderText = "State", DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox };
-			state.Items.AddRange( msStates.Select( s => Device.sGetStatusText( s ) ).ToArray() );
-			grid.Columns.Add( state );
+			Controls.Add( new Label() { Text = "Value", Bounds = new Rectangle( 12, 8, 70, 16 ) } );
+			Controls.Add( new Label() { Text = "State", Bounds = new Rectangle( 90, 8, 150, 16 ) } );
 			foreach( var kv in d.States.OrderBy( kv => kv.Key ) )
-				grid.Rows.Add( kv.Key.ToString(), Device.sGetStatusText( kv.Value ) );
+				xAddLine( kv.Key, Array.IndexOf( msStates, kv.Value ) + 1 );
+			xAddLine( 0, 0 );
 
-			var ok = new Button() { Text = "OK", Bounds = new Rectangle( 132, 208, 75, 23 ) };
+			int y = 36 + mLines.Count * 28;
+			var ok = new Button() { Text = "OK", Bounds = new Rectangle( 84, y, 75, 23 ) };
 			ok.Click += btnOK_Click;
-			var cancel = new Button() { Text = "Cancel", DialogResult = DialogResult.Cancel, Bounds = new Rectangle( 213, 208, 75, 23 ) };
-			Controls.AddRange( new Control[] { grid, ok, cancel } );
+			var cancel = new Button() { Text = "Cancel", DialogResult = DialogResult.Cancel, Bounds = new Rectangle( 165, y, 75, 23 ) };
+			Controls.AddRange( new Control[] { ok, cancel } );
+			AcceptButton = ok;
 			CancelButton = cancel;
+			ClientSize = new Size( 252, y + 35 );
 		}
 
-		/// <summary>Takes the rows over into the device; a row with no valid value is left out.</summary>
+		private void xAddLine( byte value, int state )
+		{
+			int y = 28 + mLines.Count * 28;
+			var num = new NumericUpDown() { Maximum = byte.MaxValue, Value = value, Bounds = new Rectangle( 12, y, 70, 20 ) };
+			var cbo = new ComboBox() { DropDownStyle = ComboBoxStyle.DropDownList, Bounds = new Rectangle( 90, y, 150, 21 ) };
+			cbo.Items.Add( string.Empty );
+			cbo.Items.AddRange( msStates.Select( s => Device.sGetStatusText( s ) ).ToArray() );
+			cbo.SelectedIndex = state;
+			Controls.AddRange( new Control[] { num, cbo } );
+			mLines.Add( new KeyValuePair<NumericUpDown, ComboBox>( num, cbo ) );
+		}
+
+		/// <summary>Takes the lines over into the device, which works out its state again.</summary>
 		private void btnOK_Click( object sender, EventArgs e )
 		{
-			grid.EndEdit();
 			mDevice.States.Clear();
-			foreach( DataGridViewRow row in grid.Rows )
-			{
-				byte value;
-				var text = row.Cells[ 1 ].Value as string;
-				if( row.IsNewRow || !byte.TryParse( row.Cells[ 0 ].Value as string, out value ) || text == null )
-					continue;
-				mDevice.States[ value ] = msStates.First( s => Device.sGetStatusText( s ) == text );
-			}
+			foreach( var line in mLines )
+				if( line.Value.SelectedIndex > 0 )
+					mDevice.States[ ( byte ) line.Key.Value ] = msStates[ line.Value.SelectedIndex - 1 ];
 			mDevice.StatesChanged();
 			DialogResult = DialogResult.OK;
 		}

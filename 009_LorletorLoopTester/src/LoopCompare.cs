@@ -20,7 +20,7 @@ namespace Lorletor.LoopTester
 			Text = ( panel.Text ?? string.Empty ) + " - " + string.Format( Properties.Messages.LoopNumber, loop.Number );
 			StartPosition = FormStartPosition.CenterParent;
 			ShowInTaskbar = false;
-			ClientSize = new Size( 460, 420 );
+			ClientSize = new Size( 470, 420 );
 
 			var list = new FlowLayoutPanel() { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
 			var baseType = panel is SISettings.ECPanel ? typeof( EasiCheck2Device ) : typeof( FireDevice );

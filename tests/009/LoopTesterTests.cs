@@ -25,11 +25,10 @@ namespace Lorletor.Tests.LoopTester
             {
                 if (Environment.GetEnvironmentVariable("DISPLAY") != null)
                     return;
-                msXvfb = Process.Start(new ProcessStartInfo("Xvfb", ":91 -nolisten tcp") { UseShellExecute = false });
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => msXvfb.Kill();
-                for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X91"); i++)
-                    System.Threading.Thread.Sleep(100);
-                Environment.SetEnvironmentVariable("DISPLAY", ":91");
+                // -displayfd writes the display number once the server is ready.
+                msXvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp") { UseShellExecute = false, RedirectStandardOutput = true });
+                AppDomain.CurrentDomain.DomainUnload += (s, e) => msXvfb.Kill();
+                Environment.SetEnvironmentVariable("DISPLAY", ":" + msXvfb.StandardOutput.ReadLine());
             }
         }
     }
