@@ -279,6 +279,12 @@ SOURCES = {
 # Two texts lost their placeholder in the comments, though every caller passes the number they
 # show (a device's address, a loop's number); without it all devices and loops read alike.
 MENDED = {'AddressNumber': 'Address {0}', 'LoopNumber': 'Loop {0}'}
+# The open and save dialogs' filters name files the loaders don't take (*.dat, *.lp); the site
+# files (zsi, xsi) and fire databases (sdf, dbs, mdb) they do take are offered instead. The name
+# given to a new site was a loop configuration dump.
+MENDED.update({'LoopDataFileFilterSI2AndSI3': 'Loop Data Files (*.zsi;*.xsi;*.sdf;*.dbs;*.mdb)|*.zsi;*.xsi;*.sdf;*.dbs;*.mdb',
+               'LoopDataFileFilterSI3': 'Loop Data Files (*.zsi;*.xsi)|*.zsi;*.xsi',
+               'LoopTesterGeneratedText': 'Loop Tester generated {0}'})
 
 
 def esc(s):

@@ -16,8 +16,9 @@ namespace Lorletor.LoopTester {
             : base() {
             // The parameter si shadows the field, so si.TypeID reads the configured entry and
             // this.si is the device built from it. This device is created from deviceBaseType and
-            // the configured TypeID.
-            this.si = Device.sCreate(deviceBaseType, si.TypeID, Device.FAILACTION.thenReturnNull);
+            // the configured TypeID; a type the program does not know shows as Unknown, as it does
+            // when read from the loop.
+            this.si = Device.sCreate(deviceBaseType, si.TypeID, Device.FAILACTION.thenReturnNull) ?? new Unknown(addr, si.TypeID);
             this.ld = ld;
 
             // This must run before the lines below, because it creates the picture boxes and

@@ -39,6 +39,13 @@ namespace Lorletor.LoopTester
 			};
 			Controls.AddRange( new Control[] { pic, lblStatus, cancel } );
 			tPoll.Tick += xPoll;
+			// Closed while the task still runs (the window's close box): the task is stopped too,
+			// so it lets go of its port.
+			FormClosing += ( s, e ) =>
+			{
+				if( mTask.IsBusy )
+					mTask.StopAsync( TaskControl.STOPREASON.Cancel );
+			};
 			Shown += ( s, e ) =>
 			{
 				mTask.Start();

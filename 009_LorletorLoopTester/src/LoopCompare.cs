@@ -11,7 +11,8 @@ namespace Lorletor.LoopTester
 {
 	/// <summary>
 	/// Sets each device of a loop from a site file beside the device read at its address, one
-	/// DeviceComparison a row. An address where nothing was read shows a Missing device.
+	/// DeviceComparison a row. An address where nothing was read shows a Missing device; a device
+	/// read at an address the loop does not hold makes the loops mismatch.
 	/// </summary>
 	public class LoopCompare : Form
 	{
@@ -20,7 +21,7 @@ namespace Lorletor.LoopTester
 			Text = ( panel.Text ?? string.Empty ) + " - " + string.Format( Properties.Messages.LoopNumber, loop.Number );
 			StartPosition = FormStartPosition.CenterParent;
 			ShowInTaskbar = false;
-			ClientSize = new Size( 470, 420 );
+			ClientSize = new Size( 540, 420 );
 
 			var list = new FlowLayoutPanel() { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
 			var baseType = panel is SISettings.ECPanel ? typeof( EasiCheck2Device ) : typeof( FireDevice );
@@ -32,6 +33,7 @@ namespace Lorletor.LoopTester
 				match &= row.Match;
 				list.Controls.Add( row );
 			}
+			match &= devices.All( d => loop.FindDevice( d.Address ) != null );
 			var result = new Label() { Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.MiddleLeft, Text = match ? Properties.Messages.LoopCompareMatch : Properties.Messages.LoopCompareMismatch };
 			var ok = new Button() { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
 			Controls.AddRange( new Control[] { list, result, ok } );

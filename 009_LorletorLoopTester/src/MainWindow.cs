@@ -1272,6 +1272,9 @@ namespace Lorletor.LoopTester
 				if( panel == null )
 					return;
 
+				// As for opened files: loopData_select finds the panel through the loop's parent,
+				// which an EasiCheck download does not link.
+				panel.BuildParentTree();
 				panels.Add( panel );
 				lblStatus.Text = Properties.Messages.ConfigDownloaded;
 			}

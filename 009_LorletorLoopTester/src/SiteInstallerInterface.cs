@@ -129,11 +129,11 @@ namespace Lorletor.LoopTester
 				return null;
 
 			// After a completed dialog, a result that is not a Panel is turned into an exception,
-			// rethrowing the transfer's own one when it has it.
+			// carrying the reason the transfer recorded when it has one.
 			if (task.Result.SuccessResult is Panel)
 				return task.Result.SuccessResult as Panel;
-			else if (task.Result.FailureResult is Exception)
-				throw task.Result.FailureResult as Exception;
+			else if (task.Result.FailureResult is string)
+				throw new Exception(task.Result.FailureResult as string);
 			else
 				throw new Exception(Lorletor.LoopTester.Properties.Messages.DownloadFailed);
 			}
