@@ -340,7 +340,7 @@ namespace Lorletor.SI.FireTrans
 			{
 				xResetCRC32();
 
-				mCtrl.RecordTry(Properties.Resources.RetrPacketSizes, true);
+				mCtrl.RecordTry(Properties.Resources.RetrPacketSizes);
 				mCtrl.StartNextStage(1);
 				byte[] data = xRecvAndChecksum(16);
 
@@ -360,7 +360,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetPanelAttributes()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrPanelAttr, true);
+				mCtrl.RecordTry(Properties.Resources.RetrPanelAttr);
 				mCtrl.StartNextStage(1);
 				byte[] data = xRecvAndChecksum(mTranPanel.PanelPacketSize);
 
@@ -395,7 +395,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetZones()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrZones, true);
+				mCtrl.RecordTry(Properties.Resources.RetrZones);
 				mCtrl.StartNextStage(mTranPanel.ZoneCount);
 
 				for (byte i = 0; i < mTranPanel.ZoneCount; i++)
@@ -422,7 +422,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetLoops()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrLoops, true);
+				mCtrl.RecordTry(Properties.Resources.RetrLoops);
 				mCtrl.StartNextStage(mTranPanel.LoopCount);
 
 				for (byte i = 0; i < mTranPanel.LoopCount; i++)
@@ -453,7 +453,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalAddresses += o.AddressCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrDevices, true);
+				mCtrl.RecordTry(Properties.Resources.RetrDevices);
 				mCtrl.StartNextStage(totalAddresses);
 
 				for (int i = 0; i < totalAddresses; i++)
@@ -510,7 +510,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalInputs += o.InputCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrInputs, true);
+				mCtrl.RecordTry(Properties.Resources.RetrInputs);
 				mCtrl.StartNextStage(totalInputs);
 
 
@@ -565,7 +565,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalIsolates += o.IsolateCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrIsolateLists, true);
+				mCtrl.RecordTry(Properties.Resources.RetrIsolateLists);
 				mCtrl.StartNextStage(totalIsolates);
 
 				for (int i = 0; i < totalIsolates; i++)
@@ -617,7 +617,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mLoops)
 					totalOutputs += o.OutputCount;
 
-				mCtrl.RecordTry(Properties.Resources.RetrOutputs, true);
+				mCtrl.RecordTry(Properties.Resources.RetrOutputs);
 				mCtrl.StartNextStage(totalOutputs);
 
 				for (int i = 0; i < totalOutputs; i++)
@@ -708,7 +708,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetPanelIO()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrPanelIOs, true);
+				mCtrl.RecordTry(Properties.Resources.RetrPanelIOs);
 				mCtrl.StartNextStage(1);
 				byte[] ioBytes = xRecvAndChecksum(2);
 
@@ -721,7 +721,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xGetPanelOutputs()
 			{
-				mCtrl.RecordTry(Properties.Resources.RetrPanelOutputs, true);
+				mCtrl.RecordTry(Properties.Resources.RetrPanelOutputs);
 				mCtrl.StartNextStage(mTranPanel.OutputCount);
 
 				for(int i = 0; i < mTranPanel.OutputCount; i++)
@@ -860,7 +860,7 @@ namespace Lorletor.SI.FireTrans
             
 			private void xGetPanelInputs()
 			{
-                mCtrl.RecordTry(Properties.Resources.RetrPanelInputs, true);
+                mCtrl.RecordTry(Properties.Resources.RetrPanelInputs);
                 mCtrl.StartNextStage(mTranPanel.InputCount);
 
                 for (int i = 0; i < mTranPanel.InputCount; i++)
@@ -943,7 +943,7 @@ namespace Lorletor.SI.FireTrans
 					
 					if (contextID == 5)
 					{
-						mCtrl.RecordTry(Properties.Resources.RetrZoneGroups, true);
+						mCtrl.RecordTry(Properties.Resources.RetrZoneGroups);
 						mCtrl.StartNextStage(250);
 					}
 					xRecvByte();
@@ -1192,7 +1192,7 @@ namespace Lorletor.SI.FireTrans
 				mTranPanel.PanelPacketSize = 68;
 				mTranPanel.IsolatePacketSize = 11;
 
-				mCtrl.RecordTry(Properties.Resources.SendPacketSizes, true);
+				mCtrl.RecordTry(Properties.Resources.SendPacketSizes);
 				mCtrl.StartNextStage(1);
 				BitConverter.GetBytes(mTranPanel.ZonePacketSize).CopyTo(data, 0);
 				BitConverter.GetBytes(mTranPanel.DevicePacketSize).CopyTo(data, 2);
@@ -1206,7 +1206,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelAttributes()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelAttr, true);
+				mCtrl.RecordTry(Properties.Resources.SendPanelAttr);
 				mCtrl.StartNextStage(1);
 				byte[] data = new byte[mTranPanel.PanelPacketSize];
 
@@ -1240,7 +1240,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendZones()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendZones, true);
+				mCtrl.RecordTry(Properties.Resources.SendZones);
 				mCtrl.StartNextStage(mTranPanel.ZoneCount);
 
 				foreach (FireZone fz in mTranPanel.Panel.EnumerateFireZones(true))
@@ -1258,7 +1258,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendLoops()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendLoops, true);
+				mCtrl.RecordTry(Properties.Resources.SendLoops);
 				mCtrl.StartNextStage(mTranPanel.LoopCount);
 
 				foreach (var o in mTranLoops.OrderBy(r => r.Loop.Number))
@@ -1283,7 +1283,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalAddresses += o.AddressCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendDevices, true);
+				mCtrl.RecordTry(Properties.Resources.SendDevices);
 				mCtrl.StartNextStage(totalAddresses);
 
 				foreach (FireLoop l in this.mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1346,7 +1346,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalInputs += o.InputCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendInputs, true);
+				mCtrl.RecordTry(Properties.Resources.SendInputs);
 				mCtrl.StartNextStage(totalInputs);
 
 				foreach (FireLoop l in mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1381,7 +1381,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalIsolates += o.IsolateCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendIsolateLists, true);
+				mCtrl.RecordTry(Properties.Resources.SendIsolateLists);
 				mCtrl.StartNextStage(totalIsolates);
 
 				foreach (FireLoop l in mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1426,7 +1426,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (TranLoop o in mTranLoops)
 					totalOutputs += o.OutputCount;
 
-				mCtrl.RecordTry(Properties.Resources.SendOutputs, true);
+				mCtrl.RecordTry(Properties.Resources.SendOutputs);
 				mCtrl.StartNextStage(totalOutputs);
 
 				foreach (FireLoop l in mTranPanel.Panel.EnumerateFireLoops(true))
@@ -1491,7 +1491,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelOutputs()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelOutputs, true);
+				mCtrl.RecordTry(Properties.Resources.SendPanelOutputs);
 				mCtrl.StartNextStage(mTranPanel.OutputCount);
 
 				if (mTranPanel.Panel.Outputs.Count > 0)
@@ -1535,7 +1535,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelInputs()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelInputs, true);
+				mCtrl.RecordTry(Properties.Resources.SendPanelInputs);
 				mCtrl.StartNextStage(mTranPanel.InputCount);
 
 				if (mTranPanel.Panel.Inputs.Count > 0)
@@ -1571,7 +1571,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendZoneGroups()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendZoneGroups, true);
+				mCtrl.RecordTry(Properties.Resources.SendZoneGroups);
 				mCtrl.StartNextStage(mTranPanel.Panel.ZoneGroups.Groups.Count);
 
 				if (mTranPanel.Panel.ZoneGroups.Groups.Count > 0 && xOfferContext(5, true))
@@ -1600,7 +1600,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendZoneBaseAddresses()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendZoneBaseAddr, true);
+				mCtrl.RecordTry(Properties.Resources.SendZoneBaseAddr);
 				mCtrl.StartNextStage(mSiteSettings.Panels.Count);
 
 				if (xOfferContext(6, true))
@@ -1624,7 +1624,7 @@ namespace Lorletor.SI.FireTrans
 
 			private void xSendPanelData()
 			{
-				mCtrl.RecordTry(Properties.Resources.SendPanelData, true);
+				mCtrl.RecordTry(Properties.Resources.SendPanelData);
 				mCtrl.StartNextStage(mTranPanel.Panel.Data.Count);
 
 				byte lastContext = 0;
@@ -1663,7 +1663,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (FirePanelOutput fp in mTranPanel.Panel.Outputs)
 					if (fp.Type == 0xFFFF01) { iULOutputCount++; }
 
-				mCtrl.RecordTry(Properties.Resources.SendPanelULRelays, true);
+				mCtrl.RecordTry(Properties.Resources.SendPanelULRelays);
 				mCtrl.StartNextStage(iULOutputCount);
 
 				if (iULOutputCount > 0)
@@ -1700,7 +1700,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (FirePanelOutput fp in mTranPanel.Panel.Outputs)
 					if (fp.Type == 0xFFFF00) { iULOutputCount++; }
 
-				mCtrl.RecordTry(Properties.Resources.SendPanelULNACs, true);
+				mCtrl.RecordTry(Properties.Resources.SendPanelULNACs);
 				mCtrl.StartNextStage(iULOutputCount);
 
 				if (iULOutputCount > 0)
@@ -1734,7 +1734,7 @@ namespace Lorletor.SI.FireTrans
 				foreach (FirePanelOutput fp in mTranPanel.Panel.Outputs)
 					if (fp.Type == 0xFFFF00) { iULOutputCount++; }
 
-				mCtrl.RecordTry(Properties.Resources.SendPanelULCadences, true);
+				mCtrl.RecordTry(Properties.Resources.SendPanelULCadences);
 				mCtrl.StartNextStage(1);
 
 				if (iULOutputCount > 0)

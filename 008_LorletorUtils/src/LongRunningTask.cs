@@ -1,10 +1,8 @@
-using System;
-
 namespace Lorletor.Utils
 {
     /// <summary>
     /// A job run by Begin on the caller's thread; another thread may set cancelled, and the job
-    /// reports each stage through StageUpdated.
+    /// keeps its current stage in Stage.
     /// </summary>
     public abstract class LongRunningTask
     {
@@ -14,14 +12,11 @@ namespace Lorletor.Utils
 
         public string Stage { get; private set; }
 
-        public event Action<LongRunningTask, string> StageUpdated;
-
         public abstract void Begin();
 
         protected void UpdateStage(string stage)
         {
             Stage = stage;
-            StageUpdated?.Invoke(this, stage);
         }
     }
 

@@ -604,6 +604,14 @@ namespace Lorletor.Utils
         }
 
         /// <summary>
+        /// The action also becomes the status line.
+        /// </summary>
+        public void RecordTry(string action)
+        {
+            RecordTry(action, true);
+        }
+
+        /// <summary>
         /// The status line is replaced only when asked; Action, Detail and EntryType of the status,
         /// and the log, are always updated.
         /// </summary>
