@@ -115,6 +115,41 @@ namespace Lorletor.Tests.LP800
         }
 
         [Fact]
+        public void SoftAddressGivesEveryDeviceOnTheLoopAnAddress()
+        {
+            using (var sim = new SimulatedLP800("1:25 2:30 4:16"))
+            {
+                sim.LP.Connect(null);
+                var addressing = (LoopConnector.ISupportAddressing)sim.LP;
+                addressing.PreAddress(1);
+                Assert.Equal(1, sim.LP.DeviceCount);
+                addressing.SoftAddress();
+                sim.LP.PreAddressExisting();        // read back what the loop now holds
+                Assert.Equal(new byte[] { 1, 2, 3 }, sim.LP.Devices.Select(d => d.Address));
+            }
+        }
+
+        [Fact]
+        public void CopiedBandsGiveTheTargetItsNewStateWithNoFaultOnTheWay()
+        {
+            using (var sim = new SimulatedLP800("2:30 1:25 3:28"))
+            {
+                sim.LP.Connect(null);
+                sim.LP.PreAddress();
+                sim.LP.ReadAnalogueValues();
+                var source = (AnalogueFireDevice)sim.LP.Devices[0];
+                source.OK = new Device.Range(8, 20);
+                source.PreAlarm = new Device.Range(21, 60);
+                var changed = new List<Device.DeviceState>();
+                sim.LP.OnDeviceStateChanged += d => changed.Add(d.State);
+                foreach (var target in sim.LP.Devices.Skip(1))
+                    source.CopySettingsTo(target);
+                Assert.Equal(new[] { Device.DeviceState.Warn, Device.DeviceState.Warn }, changed.ToArray());
+                Assert.Equal(21, ((AnalogueFireDevice)sim.LP.Devices[2]).PreAlarm.Min);
+            }
+        }
+
+        [Fact]
         public void V32ConnectIsRefusedByOriginalHardware()
         {
             using (var sim = new SimulatedLP800("--original 1:25"))

@@ -15,7 +15,7 @@ namespace Lorletor.Devices.EasiCheck
     public class EmergencyLuminaire : EasiCheck2Device
     {
         public const int TYPEID = 1;
-        public override string DeviceTypeName { get { return "Emergency luminaire"; } }
+        public override string DeviceTypeName { get { return "Emergency light"; } }
     }
 
     public class ScaelDevice : EasiCheck2Device, IScaelType

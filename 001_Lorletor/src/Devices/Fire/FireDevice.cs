@@ -101,9 +101,12 @@ namespace Lorletor.Devices.Fire
             AnalogueFireDevice t = target as AnalogueFireDevice;
             if (t != null)
             {
-                t.OK = OK == null ? null : new Range(OK.Min, OK.Max);
-                t.PreAlarm = PreAlarm == null ? null : new Range(PreAlarm.Min, PreAlarm.Max);
-                t.Alarm = Alarm == null ? null : new Range(Alarm.Min, Alarm.Max);
+                // The bands are set together and the state worked out once, so the target does not
+                // pass through a state that the old and new bands mixed give.
+                t.mOK = OK == null ? null : new Range(OK.Min, OK.Max);
+                t.mPreAlarm = PreAlarm == null ? null : new Range(PreAlarm.Min, PreAlarm.Max);
+                t.mAlarm = Alarm == null ? null : new Range(Alarm.Min, Alarm.Max);
+                t.xUpdateState();
             }
         }
     }
@@ -171,7 +174,7 @@ namespace Lorletor.Devices.Fire
     public class MultiSensorDetector : AnalogueFireDevice
     {
         public const int TYPEID = 3;
-        public override string DeviceTypeName { get { return "Multi-sensor detector"; } }
+        public override string DeviceTypeName { get { return "Multi-sensor"; } }
     }
 
     public class CallPoint : EnumeratingFireDevice
