@@ -34,7 +34,7 @@ namespace Lorletor.LoopTester
 				list.Controls.Add( row );
 			}
 			match &= devices.All( d => loop.FindDevice( d.Address ) != null );
-			var result = new Label() { Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.MiddleLeft, Text = match ? Properties.Messages.LoopCompareMatch : Properties.Messages.LoopCompareMismatch };
+			var result = new Label() { Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.MiddleLeft, Text = match ? Properties.Messages.LoopCompareMatch : string.Format( Properties.Messages.LoopCompareMismatch, list.Controls.Count, devices.Count ) };
 			var ok = new Button() { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
 			Controls.AddRange( new Control[] { list, result, ok } );
 			AcceptButton = CancelButton = ok;

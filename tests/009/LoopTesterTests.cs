@@ -70,7 +70,7 @@ namespace Lorletor.Tests.LoopTester
         }
 
         [Fact]
-        public void HistoryLogExportWritesOnlyTheChosenKinds()
+        public void HistoryLogExportNamesDevicesAndWritesOnlyTheChosenKinds()
         {
             var log = new Log();
             log.WriteEntry(new LogEvent.General("Connected to LP800"));
@@ -80,6 +80,7 @@ namespace Lorletor.Tests.LoopTester
             string html = Html(w => new LogWriter.Html(w, log).Write(new List<Type> { typeof(LogEvent.General), typeof(LogEvent.DeviceStateChange) }));
 
             Assert.Contains("<td colspan=\"2\" class=\"event\">Connected to LP800</td>", html);
+            Assert.Contains("<td class=\"event\">Device at address 3</td>", html);
             Assert.Contains("<td class=\"detail\">" + Device.DeviceState.DeviceAlarm + "</td>", html);
             Assert.DoesNotContain("0x46", html);
             Assert.EndsWith("</html>", html.TrimEnd());
