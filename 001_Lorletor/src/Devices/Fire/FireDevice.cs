@@ -101,8 +101,8 @@ namespace Lorletor.Devices.Fire
             AnalogueFireDevice t = target as AnalogueFireDevice;
             if (t != null)
             {
-                // The bands are set together and the state worked out once, so the target does not
-                // pass through a state that the old and new bands mixed give.
+                // All three bands are set before the state is worked out once, so the target never
+                // passes through a state given by a mix of its old and new bands.
                 t.mOK = OK == null ? null : new Range(OK.Min, OK.Max);
                 t.mPreAlarm = PreAlarm == null ? null : new Range(PreAlarm.Min, PreAlarm.Max);
                 t.mAlarm = Alarm == null ? null : new Range(Alarm.Min, Alarm.Max);
