@@ -150,6 +150,27 @@ namespace Lorletor.Tests.LP800
         }
 
         [Fact]
+        public void EditedBandsTakeTheDeviceStraightToItsNewStateWithNoFaultOnTheWay()
+        {
+            using (var sim = new SimulatedLP800("2:30"))
+            {
+                sim.LP.Connect(null);
+                sim.LP.PreAddress();
+                sim.LP.ReadAnalogueValues();
+                var device = (AnalogueFireDevice)sim.LP.Devices[0];
+                Assert.Equal(Device.DeviceState.Normal, device.State);
+                var changed = new List<Device.DeviceState>();
+                sim.LP.OnDeviceStateChanged += d => changed.Add(d.State);
+                // In the order the AnalogueRanges dialog writes them, then read as the tile is.
+                device.OK = new Device.Range(8, 20);
+                device.PreAlarm = new Device.Range(21, 60);
+                device.Alarm = new Device.Range(61, 255);
+                Assert.Equal("Pre-alarm", device.StatusText);
+                Assert.Equal(new[] { Device.DeviceState.Warn }, changed.ToArray());
+            }
+        }
+
+        [Fact]
         public void V32ConnectIsRefusedByOriginalHardware()
         {
             using (var sim = new SimulatedLP800("--original 1:25"))

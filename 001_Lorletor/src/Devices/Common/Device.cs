@@ -82,6 +82,8 @@ namespace Lorletor.Devices.Common
         private byte mAnalogueValue1;
         private bool mTestLED;
         private DeviceState mState = DeviceState.Other;
+        /// <summary>Set when a setting changes; the state is worked out again when next read.</summary>
+        protected bool mStateStale;
         private static Image msImage64;
         private static Image msImage50;
 
@@ -142,7 +144,11 @@ namespace Lorletor.Devices.Common
 
         public DeviceState State
         {
-            get { return mState; }
+            get
+            {
+                if (mStateStale) xUpdateState();
+                return mState;
+            }
         }
 
         public string StatusText
@@ -205,6 +211,7 @@ namespace Lorletor.Devices.Common
         /// <summary>Raises OnStateChanged when the state worked out from the values changes.</summary>
         protected void xUpdateState()
         {
+            mStateStale = false;
             DeviceState s = xCalcState();
             if (s != mState)
             {

@@ -73,19 +73,19 @@ namespace Lorletor.Devices.Fire
         public Range OK
         {
             get { return mOK; }
-            set { mOK = value; xUpdateState(); }
+            set { mOK = value; mStateStale = true; }
         }
 
         public Range PreAlarm
         {
             get { return mPreAlarm; }
-            set { mPreAlarm = value; xUpdateState(); }
+            set { mPreAlarm = value; mStateStale = true; }
         }
 
         public Range Alarm
         {
             get { return mAlarm; }
-            set { mAlarm = value; xUpdateState(); }
+            set { mAlarm = value; mStateStale = true; }
         }
 
         protected override DeviceState xCalcState()
@@ -241,7 +241,7 @@ namespace Lorletor.Devices.Fire
     {
         public const int TYPEID = (int)TYPE.VAD;
         public override bool HasBeacon { get { return true; } }
-        public override string DeviceTypeName { get { return "Visual alarm device"; } }
+        public override string DeviceTypeName { get { return "Visual alarm"; } }
     }
 
     /// <summary>Sorts RF device types by what they sound.</summary>
