@@ -146,7 +146,10 @@ namespace Lorletor.Devices.Common
         {
             get
             {
-                if (mStateStale) xUpdateState();
+                if (mStateStale)
+                {
+                    xUpdateState();
+                }
                 return mState;
             }
         }
