@@ -1168,7 +1168,10 @@ namespace Lorletor.Panels.Common
                     && item.Location.ZANumberNulled == null
                     && item.Location.ZoneNumberNulled == null
                     && item.Location.ChannelNumberNulled == null
-                    && item.Location.BoardNulled == null)
+                    && item.Location.BoardNulled == null
+                    && item.Location.LoopNumberNulled == null
+                    && item.Location.DeviceAddressNulled == null
+                    && item.Location.LineNumberNulled == null)
                         yield return item.Item;
 
                     else if (criteria.IsOnAZone 
