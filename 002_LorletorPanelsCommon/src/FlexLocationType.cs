@@ -841,7 +841,7 @@ namespace Lorletor.Panels.Common
         return (values[NetworkIndex.Value] & 0xff) |
           ((values[PanelIndex.Value] & 0xff) << 8) |
           ((values[BoardIndex.Value] & 0xff) << 16) |
-          ((values[LineIndex.Value] & 0xff) << 24) |
+          ((long)(values[LineIndex.Value] & 0xff) << 24) |
           ((long)(values[DeviceIndex.Value] & 0xff) << 32);
       }
       #endregion
