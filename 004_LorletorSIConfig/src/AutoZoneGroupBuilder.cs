@@ -191,10 +191,11 @@ namespace Lorletor.SI.Config
                     // Each new group holds at most 32 zones, so an item with 70 remaining zones
                     // gets groups of 32, 32 and 6.
                     zg.UnpackedZones.AddRange (orderedItem.UnpackedZones.Take (32));
+                    int takenCount = zg.UnpackedZones.Count;
                     zg.RemoveRepeatedUnpackedZones ();
-                    // The count after de-duplication is what gets removed, so if repeats were
-                    // dropped, part of the taken run stays behind for the next pass of the loop.
-                    orderedItem.UnpackedZones.RemoveRange (0, zg.UnpackedZones.Count);
+                    // The count before de-duplication is what gets removed, so the whole taken
+                    // run leaves the item even when repeats were dropped from the group.
+                    orderedItem.UnpackedZones.RemoveRange (0, takenCount);
                     xConnect (zg, orderedItem, false);
                     zoneGroups.Add (zg);
                 }

@@ -100,8 +100,12 @@ namespace Lorletor.Tests.SIConfig
             }
         }
 
-        [Fact]
-        public void AutomaticZoneGroups_AreBuiltOnLoad()
+        [Theory]
+        [InlineData(0, 32)]
+        // Zone 1 listed twice: the first group holds it once, and the second starts after the
+        // whole run taken for the first.
+        [InlineData(1, 31)]
+        public void AutomaticZoneGroups_AreBuiltOnLoad(int repeats, int firstGroupSize)
         {
             string path = Path.Combine(mDir, "auto.zsi");
             using (var zip = new SISettingsZip(mDir))
@@ -113,7 +117,7 @@ namespace Lorletor.Tests.SIConfig
                 var panel = (SISettings.FirePanel)site.AddPanel(1, "Panel 1", null, 1);
                 panel.EnableAutomaticZoneGroups = true;
                 var output = new SISettings.FirePanelOutput { IsUsingAutomaticZoneGroups = true, AreAutomaticZoneGroupsUnpacked = true };
-                output.Allocated.AddRange(Enumerable.Range(1, 40).Select(z => new SISettings.AllocatedEntry(1, 0, z, 0)));
+                output.Allocated.AddRange(Enumerable.Repeat(1, repeats).Concat(Enumerable.Range(1, 40)).Select(z => new SISettings.AllocatedEntry(1, 0, z, 0)));
                 panel.Outputs.Add(output);
                 zip.Configuration.CreateAllMissingIDs();
                 zip.Save(path);
@@ -127,8 +131,8 @@ namespace Lorletor.Tests.SIConfig
                 // 40 zones need two groups of at most 32, and the output now points at them.
                 Assert.Equal(new[] { 1, 2 }, output.Allocated.Select(a => a.Zone));
                 Assert.False(output.AreAutomaticZoneGroupsUnpacked);
-                Assert.Equal(Enumerable.Range(1, 32), panel.ZoneGroups.FindGroup(1).Allocated.Select(a => a.Zone));
-                Assert.Equal(Enumerable.Range(33, 8), panel.ZoneGroups.FindGroup(2).Allocated.Select(a => a.Zone));
+                Assert.Equal(Enumerable.Range(1, firstGroupSize), panel.ZoneGroups.FindGroup(1).Allocated.Select(a => a.Zone));
+                Assert.Equal(Enumerable.Range(firstGroupSize + 1, 40 - firstGroupSize), panel.ZoneGroups.FindGroup(2).Allocated.Select(a => a.Zone));
             }
         }
 
