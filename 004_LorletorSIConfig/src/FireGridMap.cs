@@ -170,7 +170,7 @@ namespace Lorletor.SI.Config
                     xsCauseAndEffectZones(copy, effectedPanels, availableZGs, apply_zg);
 
                     site.CopyFrom(copy);
-                    site.GridMap.HasBuildError = false;
+                    site.GridMap.BuildErrorMsg = null;
                 }
 
                 catch (Exception ex)
