@@ -76,8 +76,7 @@ namespace Lorletor.SI.Config
             }
 
             /// <summary>
-            /// XOR-combines base and field hashes; Name is hashed directly here, so it has to be
-            /// non-null when this runs.
+            /// XOR-combines base and field hashes; a null Name contributes nothing to the hash.
             /// </summary>
             protected override Int32 xHashCode()
             {
@@ -85,7 +84,7 @@ namespace Lorletor.SI.Config
                 ret ^= Number.GetHashCode();
                 ret ^= ZoneNumber.GetHashCode();
                 ret ^= SetZoneName.GetHashCode();
-                ret ^= Name.GetHashCode();
+                ret ^= Settings.sSafeHash(Name);
                 ret ^= Collections.GetHashCode(Devices);
                 ret ^= Settings.sSafeHash(InputMode);
                 return ret;
