@@ -160,12 +160,9 @@ namespace Lorletor.SI.Config {
 
                case MODE.RSSIDiagnostics:
 
-                  // The global case uses the TestLED text, but a single address uses
-                  // RSSIDiagnostic. Both branches display text, so changing either one changes
-                  // what the user sees.
                   if (modeAddress == 32) {
 
-                     return string.Format(Resources.TextBracketText, Resources.TestLED, Resources.Global);
+                     return string.Format(Resources.TextBracketText, Resources.RSSIDiagnostic, Resources.Global);
 
                   }
                   else {
