@@ -141,22 +141,18 @@ namespace Lorletor.SI.Config
 			}
 
 			/// <summary>
-			/// Removes the listed addresses and shifts devices above the highest listed one down by
-			/// the number of entries. Removing 3 and 4 moves 10 to 8. Duplicate entries in the list
-			/// still count toward the shift, and devices between removed addresses are not moved.
+			/// Removes the listed addresses and shifts each remaining device down by the number of
+			/// listed addresses below it. Removing 3 and 5 moves 4 to 3 and 10 to 8. Duplicate
+			/// entries in the list still count toward the shift.
 			/// </summary>
 			public override void RemoveAddresses( List<int> addresses )
 			{
-				int maxAddress = -1;
-				foreach( int a in addresses )
-					maxAddress = Math.Max( a, maxAddress );
-
 				foreach( ECDevice d in Devices.ToArray() )
 				{
 					if( addresses.Contains( d.Address ) )
 						Devices.Remove( d );
-					else if( d.Address > maxAddress )
-						d.Address -= addresses.Count;
+					else
+						d.Address -= addresses.Count( a => a < d.Address );
 				}
 			}
 

@@ -209,26 +209,18 @@ namespace Lorletor.SI.Config
             /// </summary>
             public override void RemoveAddresses(List<int> addresses)
             {
-                // Starts at -1 so that with an empty list no device is removed and none is
-                // shifted, since every address compares as greater and count is zero.
-                int maxDelAddr = -1;
-                foreach (int addr in addresses)
-                {
-                    maxDelAddr = Math.Max(addr, maxDelAddr);
-                }
                 foreach (FireDevice device in Devices.ToArray())
                 {
                     if (addresses.Contains(device.Address))
                     {
                         Devices.Remove(device);
                     }
-                    else if (device.Address > maxDelAddr)
+                    else
                     {
-                        // Devices above the highest removed address close up by the number of
-                        // addresses listed; e.g. removing 5 and 7 moves 9 to 7. Devices between
-                        // the removed addresses keep their address, and a repeated entry in the
-                        // list makes the shift larger.
-                        device.Address -= addresses.Count;
+                        // Each remaining device closes up by the number of listed addresses below
+                        // it; e.g. removing 5 and 7 moves 6 to 5 and 9 to 7. A repeated entry in
+                        // the list makes the shift larger.
+                        device.Address -= addresses.Count(a => a < device.Address);
                     }
                 }
             }

@@ -240,12 +240,6 @@ namespace Lorletor.SI.Config
             {
                 base.RemoveAddresses(panel, loop, addresses);
 
-                // maxAdd stays -1 when addresses is empty, and then no device is removed or
-                // shifted because the shift amount is zero.
-                var maxAdd = -1;
-                foreach (var add in addresses)
-                    maxAdd = Math.Max(add, maxAdd);
-
                 if (this.InputSets != null && this.InputSets.Sets != null)
                 {
                     foreach (var set in (this.InputSets.Sets))
@@ -258,9 +252,9 @@ namespace Lorletor.SI.Config
                             {
                                 set.Devices.Remove(dev);
                             }
-                            else if (dev.Address > maxAdd)
+                            else
                             {
-                                dev.Address -= addresses.Count;
+                                dev.Address -= addresses.Count(a => a < dev.Address);
                             }
                         }
                     }
@@ -276,9 +270,9 @@ namespace Lorletor.SI.Config
                             {
                                 set.Devices.Remove(dev);
                             }
-                            else if (dev.Address > maxAdd)
+                            else
                             {
-                                dev.Address -= addresses.Count;
+                                dev.Address -= addresses.Count(a => a < dev.Address);
                             }
                         }
                     }
