@@ -171,7 +171,7 @@ namespace Lorletor.SI.Config
                             {
                                 throw new Exception(Properties.Resources.OutputRequiresEmptyZone);
                             }
-                            // panelZgs is filled but not read again in this method.
+                            // panelZgs is read later to trigger unlinked outputs on this panel.
                             panelZgs[panel.Address] = zg0.Number;
 
                             // Raw zone is per panel: the site zone number is shifted by that
@@ -233,9 +233,12 @@ namespace Lorletor.SI.Config
                             outputStage.Trigger = (int)FireOutputStage.TRIGGER.Zones;
                             outputStage.Delay = output.OutputStageMode.Delay;
 
-                            int rawZone = FirePanel.sCalculateRawZone(outputOnPanel.Panel.ZoneBaseAddress, allocationZone);
-                            // A raw zone of 0 or less means the spare zone does not map onto this
-                            // panel's zone range.
+                            int spareZg = 0;
+                            int rawZone = zgMode
+                                ? (panelZgs.TryGetValue(outputOnPanel.Panel.Address, out spareZg) ? spareZg : 0)
+                                : FirePanel.sCalculateRawZone(outputOnPanel.Panel.ZoneBaseAddress, allocationZone);
+                            // A value of 0 or less means the spare zone (or its zone group) does
+                            // not map onto this panel.
                             if (rawZone <= 0)
                             {
                                 throw new Exception(Properties.Resources.OutputRequiresEmptyZone);

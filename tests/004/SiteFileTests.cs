@@ -157,5 +157,31 @@ namespace Lorletor.Tests.SIConfig
                 Assert.Same(site, panel.SettingsParent);
             }
         }
+
+        [Fact]
+        public void GridMap_UnlinkedOutputInZoneGroupMode_IsTriggeredByTheSpareZoneGroup()
+        {
+            // Zone base 2 puts the map in zone-group mode; output set 1 has no links, so its sounder
+            // output must be triggered by the zone group that holds the spare zone.
+            string path = WriteVariant("zg.xsi", "<Text>Panel 1</Text>", "<Text>Panel 1</Text><ZoneBaseAddress>2</ZoneBaseAddress>");
+            File.WriteAllText(path, File.ReadAllText(path)
+                .Replace("<Text>MCP 2</Text></FireDevice>", "<Text>MCP 2</Text></FireDevice><FireDevice><Address>3</Address><TypeID>16</TypeID>"
+                    + "<ZoneNumber>1</ZoneNumber><Outputs><FireOutput><Number>1</Number></FireOutput></Outputs></FireDevice>")
+                .Replace("<Name>Hand-made site</Name>", "<Name>Hand-made site</Name><GridMap><Enabled>true</Enabled></GridMap>"
+                    + "<OutputSets><Sets><FireOutputSet><Number>1</Number><Name>Sounders</Name><Devices><AllocatedEntry><Panel>1</Panel>"
+                    + "<Loop>1</Loop><Address>3</Address><AddressSub>1</AddressSub></AllocatedEntry></Devices></FireOutputSet></Sets></OutputSets>"));
+
+            using (var zip = Load(path))
+            {
+                var site = zip.Configuration.FireSites.Single();
+                var panel = site.FindPanel(1);
+                Assert.False(site.GridMap.HasBuildError, site.GridMap.BuildErrorMsg);
+                var trigger = panel.FindDevice(1, 3).FindOutput(1).Stages[0].Allocated.Single().Zone;
+                // Devices use raw zones 1 and 2, so the spare is raw zone 3 (site zone 4); the trigger
+                // is the number of the group that holds it, not the raw zone.
+                var spare = panel.ZoneGroups.FindGroup(trigger).Allocated.Single();
+                Assert.Equal(new[] { 1, 3 }, new[] { spare.Panel, spare.Zone });
+            }
+        }
     }
 }
