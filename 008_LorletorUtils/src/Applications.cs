@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
 
@@ -19,7 +21,21 @@ namespace Lorletor.Utils
                 if (p.Id == curr.Id)
                     continue;
 
-                if (p.MainModule.FileName == curr.MainModule.FileName)
+                bool same;
+                try
+                {
+                    same = p.MainModule.FileName == curr.MainModule.FileName;
+                }
+                catch (Win32Exception)
+                {
+                    continue;
+                }
+                catch (InvalidOperationException)
+                {
+                    continue;
+                }
+
+                if (same)
                     yield return p;
             }
         }
