@@ -209,6 +209,7 @@ namespace Lorletor.Utils
       // This sets the running checksum back for the next frame.
       m_rxCs = 255; // checksum always initialized to 255 to facilitate computation with bit complement
       m_readState = ReadState.Idle;
+      m_rxBytes.Clear();
     }
 
     private void BufferRxByte(byte v_byte)
@@ -225,8 +226,8 @@ namespace Lorletor.Utils
       m_aRxPacket = new byte[m_rxBytes.Count];
       m_rxBytes.CopyTo(m_aRxPacket, 0);
       m_rxBytes.Clear();
-      // At least counter and checksum plus one byte are required. A frame that fails here still
-      // leaves a non-null GetRxPacket, with the checksum bytes included.
+      // At least counter and checksum plus one byte are required. A frame that fails here leaves
+      // GetRxPacket null.
       if(m_aRxPacket.Length > 2 && m_rxCs == m_aRxPacket[m_aRxPacket.Length - 1])
       {
         bool sameAsLastPacket = false;
@@ -258,6 +259,10 @@ namespace Lorletor.Utils
         {
           m_aRxPacket = null;
         }
+      }
+      else
+      {
+        m_aRxPacket = null;
       }
       GoToInStateIdle();
     }
