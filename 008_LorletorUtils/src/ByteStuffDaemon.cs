@@ -43,11 +43,13 @@ namespace Lorletor.Utils
             // GetAckPacket is null when the frame asked for no ack, or when no new ack was built
             // for a repeated frame.
             byte[] ackPacket = this.bytestuff.GetAckPacket();
-            port.Write(ackPacket, 0, ackPacket.Length);
+            if(ackPacket != null)
+              port.Write(ackPacket, 0, ackPacket.Length);
             this.ProcessPacket(this.bytestuff.GetRxPacket());
             this.bytestuff.ClearRx();
-            // SendNext dequeues without a count check, so an empty queue here throws.
-            SendNext(port);
+            // SendNext dequeues without a count check, so the queue is checked here first.
+            if(txQueue.Count > 0)
+              SendNext(port);
           }
           else if(this.bytestuff.RxAck())
           {
