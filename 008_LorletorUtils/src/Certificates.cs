@@ -471,7 +471,7 @@ namespace Lorletor.Utils
 			
 			private string xGenerateDN()
 			{
-				return string.Format("CN={0},E={1},O={2},OU={3},L={4},ST={5},C={6}",
+				return string.Format("CN=\"{0}\",E=\"{1}\",O=\"{2}\",OU=\"{3}\",L=\"{4}\",ST=\"{5}\",C=\"{6}\"",
 					xFilterQuotes(this.CommonName),
 					xFilterQuotes(this.Email),
 					xFilterQuotes(this.Organization),
