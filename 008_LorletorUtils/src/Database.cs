@@ -21,7 +21,7 @@ namespace Lorletor.Utils
 		{
 			using (SqlCeEngine engine = new SqlCeEngine(str))
 			{
-				engine.Compact(str);
+				engine.Compact(null);
 			}
 		}
 
@@ -201,6 +201,12 @@ namespace Lorletor.Utils
 			catch (SystemException)
 			{
 				updateSchemaVersionTable(db, defSN);
+				// The table must be readable now; otherwise the error propagates instead of repeating.
+				using (IDbCommand check = CreateCommand("SELECT COALESCE(version, -1), appversion\r\n                      FROM schemaVersion\r\n                      WHERE name = ?", db))
+				{
+					AddParameter(check, "name", defSN);
+					check.ExecuteScalar();
+				}
 				ApplySchemaChanges(db, allowSchemaUpdates, allowFutureDBs, schemaConflictSearchStr, conflictMaxVersion, rm);
 				return;
 			}
