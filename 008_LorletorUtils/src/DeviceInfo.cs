@@ -63,10 +63,10 @@ namespace Lorletor.Utils
         {
             var def = AppSettingsBasic<T>.Default;
             var path = def.FilePath;
-            // A bare filename gives an empty directory name, which Directory.Exists reports as
-            // missing and CreateDirectory rejects.
+            // A bare filename gives an empty directory name: the file goes in the current
+            // directory, and there is nothing to create.
             var dirpath = Path.GetDirectoryName( path );
-            if( !Directory.Exists( dirpath ) )
+            if( !string.IsNullOrEmpty( dirpath ) && !Directory.Exists( dirpath ) )
             {
                 Directory.CreateDirectory( dirpath );
             }
