@@ -57,7 +57,7 @@ namespace Lorletor.Utils.Dialogs
 				else
 				{
 					System.Reflection.PropertyInfo itemProperty = itemType.GetProperty(this.DisplayMember);
-					toMeasure = itemProperty.GetValue(item, null).ToString();
+					toMeasure = itemProperty != null ? Convert.ToString(itemProperty.GetValue(item, null)) : this.GetItemText(item);
 				}
 
 				System.Drawing.Size size = TextRenderer.MeasureText(toMeasure, this.Font);
