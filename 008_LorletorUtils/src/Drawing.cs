@@ -240,7 +240,7 @@ namespace Lorletor.Utils
 		}
 		public static void sDrawImage( Graphics g, Image img )
 		{
-			sDrawImage( g, img, 0, 0, 0, 0, 1f );
+			sDrawImage( g, img, 0, 0, img.Width, img.Height, 1f );
 		}
 		public static void sDrawImage( Graphics g, Image img, float destinationX, float destinationY )
 		{
