@@ -60,7 +60,7 @@ namespace Lorletor.Utils
                 int n;
                 lock (readBuf)
                 {
-                    count = Math.Min(count, readBuf.Count);
+                    count = Math.Min(count, Math.Max(1, readBuf.Count));
                 }
 
                 for (n = 0; n < count; n++)
@@ -97,7 +97,8 @@ namespace Lorletor.Utils
                     int i;
                     for (i = 0; i < count; i++)
                     { writeBuf.Enqueue(buffer[offset + i]); }
-                    writeSem.Release(count);
+                    if (count > 0)
+                    { writeSem.Release(count); }
                 }
             }
 
