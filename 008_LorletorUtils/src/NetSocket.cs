@@ -159,7 +159,7 @@ namespace Lorletor.Utils
 		}
 		public IAsyncResult ConnectStart(string hostOrIP, int port)
 		{
-		return xConnectStart(hostOrIP, null, port, false);
+		return xConnectStart(hostOrIP, null, port, true);
 		}
 		public void ConnectCompleteBlock()
 		{
@@ -207,13 +207,13 @@ namespace Lorletor.Utils
 				return null;
 
 			Stream st = ObtainStream();
+			mSSLStartVerifyRemoteCert = verifyRemoteCert;
+			mLastBadRemoteCert = null;
+
 			//do SSL connect
 			mStream = mSSL = new SslStream(st, false, xRemoteCertificateValidationCallback);
 			mSSLResult = mSSL.BeginAuthenticateAsClient(mNetClientHost, null, null);
 			State	= STATE.SSLCONNECTING;
-
-			mSSLStartVerifyRemoteCert = verifyRemoteCert;
-			mLastBadRemoteCert = null;
 
 			return mSSLResult;
 		}//ConnectSSLStart()
@@ -310,7 +310,7 @@ namespace Lorletor.Utils
 				if(mStream != null)
 					size = mStream.Read(data, index, size);
 				else
-					size = mNet.Receive(data, index, size, SocketFlags.Partial);
+					size = mNet.Receive(data, index, size, SocketFlags.None);
 				if(size == 0)
 					throw new Exception_Closed();
 				return size;
