@@ -26,12 +26,12 @@ namespace Lorletor.Utils
     }
 
     /// <summary>
-    /// base.GetHashCode is the identity hash, so pairs that are Equal still hash apart, and
-    /// hash-based lookups with a fresh equal pair will miss.
+    /// The hash is built from First and Second only, so pairs that are Equal hash alike, and
+    /// hash-based lookups with a fresh equal pair will find the entry.
     /// </summary>
     public override int GetHashCode()
     {
-      int rtn = base.GetHashCode();
+      int rtn = 0;
       if(this.First != null)
         rtn = rtn ^ this.First.GetHashCode();
       if(this.Second != null)
@@ -64,7 +64,7 @@ namespace Lorletor.Utils
 
     public override int GetHashCode()
     {
-      int rtn = base.GetHashCode();
+      int rtn = 0;
       if(this.First != null)
         rtn = rtn ^ this.First.GetHashCode();
       if(this.Second != null)
