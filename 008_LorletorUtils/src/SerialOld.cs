@@ -104,11 +104,14 @@ namespace Lorletor.Utils
                                     throw new Exception(Resources.LogDownloadCorrupted);
                                 }
                             }
-                            // The ACK and the counter increments also run for a frame whose number
-                            // is out of order but not ahead, even though that frame is not stored.
+                            // The ACK also runs for a frame whose number is out of order but not
+                            // ahead, even though that frame is not stored.
                             sp.Write(new byte[] { 0x06 }, 0, 1);
-                            blockCounter++;
-                            seqByte++;
+                            if (inBuf[1] == seqByte)
+                            {
+                                blockCounter++;
+                                seqByte++;
+                            }
                         }
                     }
                     // This final ACK is also sent when the loop ends through cancellation.
