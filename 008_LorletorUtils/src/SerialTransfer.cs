@@ -321,7 +321,7 @@ namespace Lorletor.Utils
 
         protected byte xRecvByteForce()
         {
-            return xRecvByte(mTimeOutMS);
+            return xRecvByteForce(mTimeOutMS);
         }
 
         /// <summary>
@@ -662,7 +662,17 @@ namespace Lorletor.Utils
 
         protected void xSendBytesForce(byte[] buf)
         {
-            xSendBytes(buf);
+            if (mByteDelayMS == 0)
+                mNet.Write(buf, 0, buf.Length);
+            else
+            {
+                for (int i = 0; i < buf.Length; i++)
+                {
+                    mNet.Write(buf, i, 1);
+                    xApplyByteDelay();
+                }
+            }
+            mCtrl.PrintDebugLine(xPacketToText(true, buf));
         }
 
         protected void xSendText(string text)
