@@ -230,13 +230,14 @@ namespace Lorletor.Utils
 
         public RequestedTaskID RequestStart(Request request)
         {
-            // Reading and incrementing are separate steps, so two threads starting at once could
-            // get the same ID.
-            var id = new RequestedTaskID(mNextReqID.Value);
-            mNextReqID.Increment();
+            // Reading and incrementing happen together under the list lock, so each request gets
+            // its own ID.
+            RequestedTaskID id;
 
             lock (mRequests)
             {
+                id = new RequestedTaskID(mNextReqID.Value);
+                mNextReqID.Increment();
                 mRequests.Add(new RequestedTask(this, id, request));
                 mUnprocessedRequestCount.Increment();
             }
