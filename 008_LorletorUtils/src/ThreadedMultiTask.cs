@@ -101,6 +101,11 @@ namespace Lorletor.Utils
               mCtrl.ThreadCom.RequestProcessComplete(req, resp);
               throw;
             }
+            catch(Exception ex)
+            {
+              ThreadCom.Response resp = new ThreadCom.Response.Failed(ex);
+              mCtrl.ThreadCom.RequestProcessComplete(req, resp);
+            }
           }
         }
       }
