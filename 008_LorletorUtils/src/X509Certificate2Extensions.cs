@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Lorletor.Utils
@@ -9,10 +10,9 @@ namespace Lorletor.Utils
 		public static string GetIssuedTo(this X509Certificate2 o)
 		{
 			// SubjectName
-			string[] tSplitted = o.SubjectName.Name.Split(new [] {','});
-			// Splitting on ',' breaks names containing quoted commas; more than one CN entry makes
-			// SingleOrDefault throw InvalidOperationException.
-			string tEntry = tSplitted.Select(r => r.Trim()).Where(r => r.Length > 3 && r.StartsWithI("CN=")).SingleOrDefault();
+			string[] tSplitted = o.SubjectName.Decode(X500DistinguishedNameFlags.UseNewLines).Split(new [] {'\r', '\n'}, StringSplitOptions.RemoveEmptyEntries);
+			// The entries are only used to detect a CN; the name itself comes from the certificate's name info.
+			string tEntry = tSplitted.Select(r => r.Trim()).Any(r => r.Length > 3 && r.StartsWithI("CN=")) ? o.GetNameInfo(X509NameType.SimpleName, false) : null;
 			
 			// Without a CN entry an empty string is returned rather than null.
 			if (tEntry == null)
@@ -20,49 +20,33 @@ namespace Lorletor.Utils
 				return string.Empty;
 			}
 			
-			return tEntry.Substring(3);
+			return tEntry;
 		}
 		
 		public static string GetIssuedBy(this X509Certificate2 o)
 		{
 			// IssuerName
-			string[] tSplitted = o.IssuerName.Name.Split(new [] {','});
-			string tEntry = tSplitted.Select(r => r.Trim()).Where(r => r.Length > 3 && r.StartsWithI("CN=")).SingleOrDefault();
+			string[] tSplitted = o.IssuerName.Decode(X500DistinguishedNameFlags.UseNewLines).Split(new [] {'\r', '\n'}, StringSplitOptions.RemoveEmptyEntries);
+			string tEntry = tSplitted.Select(r => r.Trim()).Any(r => r.Length > 3 && r.StartsWithI("CN=")) ? o.GetNameInfo(X509NameType.SimpleName, true) : null;
 			
 			if (tEntry == null)
 			{
 				return string.Empty;
 			}
 			
-			return tEntry.Substring(3);
+			return tEntry;
 		}
 		
 		public static string GetIssuedBy(this X509Certificate o)
 		{
-			// Issuer
-			string[] tSplitted = o.Issuer.Split(new [] {','});
-			string tEntry = tSplitted.Select(r => r.Trim()).Where(r => r.Length > 3 && r.StartsWithI("CN=")).SingleOrDefault();
-			
-			if (tEntry == null)
-			{
-				return string.Empty;
-			}
-			
-			return tEntry.Substring(3);
+			// Issuer, read as X509Certificate2 so quoted commas and repeated CNs are handled alike
+			return new X509Certificate2(o).GetIssuedBy();
 		}
 		
 		public static string GetIssuedTo(this X509Certificate o)
 		{
-			// Subject
-			string[] tSplitted = o.Subject.Split(new [] {','});
-			string tEntry = tSplitted.Select(r => r.Trim()).Where(r => r.Length > 3 && r.StartsWithI("CN=")).SingleOrDefault();
-			
-			if (tEntry == null)
-			{
-				return string.Empty;
-			}
-			
-			return tEntry.Substring(3);
+			// Subject, read as X509Certificate2 so quoted commas and repeated CNs are handled alike
+			return new X509Certificate2(o).GetIssuedTo();
 		}
 		
 		public static object Clone(this X509Certificate o)
