@@ -107,11 +107,14 @@ namespace Lorletor.Utils
 							}
 						}
 
-						// The ACK is sent and both counters advance even when the frame was not
-						// stored, as in the smaller-number case above.
+						// The ACK is sent even when the frame was not stored, as in the
+						// smaller-number case above; the counters advance only for a stored frame.
 						sp.Write(new byte[] { 0x06 }, 0, 1);
-						blockCounter++;
-						seqByte++;
+						if (inBuf[1] == seqByte)
+						{
+							blockCounter++;
+							seqByte++;
+						}
 					}
 				}
 				// The loop ends on EOT (0x04) or on cancellation, and one final ACK is sent either
