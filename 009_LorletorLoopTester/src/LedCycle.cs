@@ -57,14 +57,14 @@ namespace Lorletor.LoopTester
                 if (d.Address == addr)
                 {
                     d.TestLED = true;
-                    pnlDevImage.BackgroundImage = d.DeviceImageBoxed50;
                     // Illuminate runs on the thread pool when called from the timer, and on the UI
-                    // thread when called from a button click. The label updates are posted with
-                    // BeginInvoke only in the first case.
+                    // thread when called from a button click. The image and label updates are posted
+                    // with BeginInvoke only in the first case.
                     if (this.InvokeRequired)
                     {
                         MethodInvoker invoker = delegate
                         {
+                            pnlDevImage.BackgroundImage = d.DeviceImageBoxed50;
                             lblAddress.Text = string.Format(
                                 Lorletor.LoopTester.Properties.Messages.AddressNumber,
                                 d.Address);
@@ -74,6 +74,7 @@ namespace Lorletor.LoopTester
                     }
                     else
                     {
+                        pnlDevImage.BackgroundImage = d.DeviceImageBoxed50;
                         lblAddress.Text = string.Format(
                             Lorletor.LoopTester.Properties.Messages.AddressNumber,
                             d.Address);
