@@ -530,6 +530,7 @@ namespace Lorletor.LoopTester
 				if( ld !=  null && ld.DeviceCount > 0)
 					mnu.Items.Add( Properties.Messages.LoopDataSave, null, new EventHandler( loopData_saveToSiteInstallerDatabaseFile ) );
 			}
+			mnu.Show( Cursor.Position );
 		}
 
 
