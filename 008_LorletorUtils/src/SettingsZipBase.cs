@@ -1,64 +1,132 @@
 using System;
 using System.IO;
-using Ionic.Zip;
+using System.Linq;
+using System.Xml.Serialization;
+using Lorletor.Utils.Properties;
 
 namespace Lorletor.Utils
 {
-	#region SettingsConvertAttribute
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple=false, Inherited=true)]
-	public class SettingsConvertAttribute : Attribute
-	{
-		public string[] Extensions { get; private set; }
-		public Type SourceSettingsType { get; private set; }
-		public Type DestinationSettingsType { get; private set; }
+    public abstract class SettingsZipBase : Settings
+    {
+        /// <summary>
+        /// Describes one attached file by name and byte size; the size texts and type checks are
+        /// derived, not serialized.
+        /// </summary>
+        public class FileAttachment : Settings
+        {
+            string mFilename;
+            long mSizeBytes;
 
-		public SettingsConvertAttribute(string[] exts, Type source, Type dest)
-		{
-			Extensions					= exts;
-			SourceSettingsType	= source;
-			DestinationSettingsType = dest;
-		}
-	}
-	#endregion
+            public string Filename
+            {
+                get { return mFilename; }
+                set
+                {
+                    mFilename = value;
+                    xPropertyChanged("Filename");
+                }
+            }
+            public long SizeBytes
+            {
+                get { return mSizeBytes; }
+                set
+                {
+                    mSizeBytes = value;
+                    xPropertyChanged("SizeBytes");
+                }
+            }
 
-	public abstract class SettingsImport
-	{
-		public abstract string Extension { get; }
-		public abstract string Description { get; }
-		public abstract Type DestinationType { get; }
+            [XmlIgnore]
+            public double SizeKBs { get { return SizeBytes / 1024.0; } }
+            [XmlIgnore]
+            public double SizeMBs { get { return SizeKBs / 1024.0; } }
+            [XmlIgnore]
+            public string TextSizeKBs { get { return string.Format(Resources.SizeKBs, SizeKBs); } }
+            [XmlIgnore]
+            public string TextSizeMBs { get { return string.Format(Resources.SizeMBs, SizeMBs); } }
+            /// <summary>
+            /// Below 1 MB (under 1,048,576 bytes) the size is shown in KB, otherwise in MB.
+            /// </summary>
+            [XmlIgnore]
+            public string TextSize { get { return SizeMBs < 1.0 ? TextSizeKBs : TextSizeMBs; } }
 
-		private SettingsZipBase.ProgressEvent mProgress;
+            [XmlIgnore]
+            public string Extension { get { return Path.GetExtension(Filename); } }
+            /// <summary>
+            /// Extension includes the leading dot, and the comparison ignores case, as the EqualsI
+            /// name suggests.
+            /// </summary>
+            [XmlIgnore]
+            public bool IsImage { get { var ext = Extension; return Files.IMAGE_EXTENSIONS.Any(r => r.EqualsI(ext)); } }
+            [XmlIgnore]
+            public bool IsAudio { get { var ext = Extension; return Files.AUDIO_EXTENSIONS.Any(r => r.EqualsI(ext)); } }
 
-		public string OpenFileFilterStr { get{ return string.Format("{0} File (*.{1})|*.{1}", Description, Extension); } }
+            public FileAttachment()
+                : base()
+            {
+                Filename = string.Empty;
+            }
 
-		public double Progress { get; private set; }
+            /// <summary>
+            /// Public setter for hosts that keep attachments outside the sub-settings enumeration
+            /// and so outside BuildParentTree.
+            /// </summary>
+            public void SetSettingsParent(ISettings parent)
+            {
+                SettingsParent = parent;
+            }
 
-		public abstract object[] Import(string path, object destination, SettingsZipBase.ProgressEvent progress);
-		public virtual object[] Import(string path, object destination)
-		{
-			return Import(path, destination, null);
-		}
+            protected override ISettings xNew()
+            {
+                return new FileAttachment();
+            }
+            protected override void xCopyFrom(object obj)
+            {
+                base.xCopyFrom(obj);
+                var rhs = obj as FileAttachment;
+                if (rhs == null)
+                    throw new InvalidCastException();
+                Filename = rhs.Filename;
+                SizeBytes = rhs.SizeBytes;
+            }
+            protected override bool xEquals(object obj)
+            {
+                if (!base.xEquals(obj))
+                    return xRetNotEqual();
+                var rhs = obj as FileAttachment;
+                if (rhs == null)
+                    return xRetNotEqual();
+                if (Filename == rhs.Filename && SizeBytes == rhs.SizeBytes)
+                    return true;
+                return xRetNotEqual();
+            }
+            protected override int xHashCode()
+            {
+                int ret = base.xHashCode();
+                ret = ret ^ sSafeHash(Filename);
+                // The long hash is XORed in, so attachments with identical name and size hash
+                // alike.
+                ret = ret ^ SizeBytes.GetHashCode();
+                return ret;
+            }
+        }
+        public delegate void ProgressEvent(object sender, double percent);
+        /// <summary>
+        /// Starts the first stage at creation, not on first report; each report first checks for
+        /// cancellation, which can throw out of the caller.
+        /// </summary>
+        public static ProgressEvent sConvertToProgressEvent(TaskControl ctrl)
+        {
+            ctrl.StartFirstStage(100, 1);
+            return (sender, percent) =>
+                {
+                    ctrl.EnsureShouldContinue();
+                    // Expects percent as a fraction of one: 0.5 becomes step 50; values under 0.01
+                    // are raised to step 1.
+                    ctrl.StartStep(Math.Max((int)(percent * 100.0), 1));
+                };
+        }
 
-		protected void xRegisterProgress(SettingsZipBase.ProgressEvent progress)
-		{
-			mProgress = progress;
-			xUpdateProgress(0);
-		}
-
-		protected void xUpdateProgress(double percent)
-		{
-			Progress = percent;
-			if(mProgress != null)
-				mProgress(this, percent);
-		}
-	}
-
-	public abstract class SettingsConvert
-	{
-		public abstract void Convert(string path, object destination, SettingsZipBase.ProgressEvent progress);
-		public virtual void Convert(string path, object destination)
-		{
-			Convert(path, destination, null);
-		}
-	}
+        protected SettingsZipBase() : base() { }
+    }
 }
