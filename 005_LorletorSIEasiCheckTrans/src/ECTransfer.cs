@@ -30,130 +30,129 @@ namespace Lorletor.SI.EasiCheckTrans
         /// </summary>
         protected Packet xReceivePacket(bool allowTimeOut, bool ignoreDuplicates, bool skipStart)
         {
-            Packet packet1;
+            Packet packet;
             while (true)
             {
                 this.mCtrl.EnsureShouldContinue();
-                packet1 = new Packet();
+                packet = new Packet();
                 if (!skipStart)
                 {
                     if (allowTimeOut)
                     {
-                        base.xAwaitByte(0xff);
+                        base.xAwaitByte(CODE_START);
                     }
                     else
                     {
-                        base.xAwaitByteNoTimeOut(0xff);
+                        base.xAwaitByteNoTimeOut(CODE_START);
                     }
                 }
                 // The byte after 0xff picks the frame type: 0xfc wants an ack, 0xfe does not.
                 // Anything else drops the frame and waits for the next 0xff.
                 switch (allowTimeOut ? base.xRecvByte() : base.xRecvByteNoTimout())
                 {
-                    case 0xfc:
-                        packet1.AckReq = true;
+                    case CODE_PACKET_START_ACK:
+                        packet.AckReq = true;
                         break;
 
-                    case 0xfe:
-                        packet1.AckReq = false;
+                    case CODE_PACKET_START_NOACK:
+                        packet.AckReq = false;
                         break;
 
                     default:
-                        packet1 = null;
+                        packet = null;
                         break;
                 }
-                if (packet1 == null)
+                if (packet == null)
                 {
                     this.mCtrl.RecordDone(Resources.UknownPacketFormat, false);
                     continue;
                 }
-                List<byte> list1 = new List<byte>();
-                bool flag1 = true;
-                while (flag1)
+                List<byte> data = new List<byte>();
+                bool reading = true;
+                while (reading)
                 {
                     this.mCtrl.EnsureShouldContinue();
-                    byte num1 = allowTimeOut ? base.xRecvByte() : base.xRecvByteNoTimout();
-                    if (num1 == 0xff)
+                    byte received = allowTimeOut ? base.xRecvByte() : base.xRecvByteNoTimout();
+                    if (received == CODE_PACKET_ESCAPE)
                     {
-                        byte num2 = allowTimeOut ? base.xRecvByte() : base.xRecvByteNoTimout();
-                        byte num3 = num2;
+                        byte escaped = allowTimeOut ? base.xRecvByte() : base.xRecvByteNoTimout();
                         // 0xff 0xff n is a run of n literal 0xff bytes. For example, 0xff 0xff
                         // 0x03 adds ff ff ff.
-                        if (num3 == 0xff)
+                        if (escaped == CODE_PACKET_ESCAPE)
                         {
                             byte escapeCount = allowTimeOut ? base.xRecvByte() : base.xRecvByteNoTimout();
-                            for (int i = 0; (i < escapeCount) && (list1.Count < 0xff); i++)
+                            for (int i = 0; (i < escapeCount) && (data.Count < MAX_PACKET_SIZE); i++)
                             {
-                                list1.Add(0xff);
+                                data.Add(0xff);
                             }
                             continue;
                         }
-                        if (num3 != 0xfd)
+                        if (escaped != CODE_PACKET_END)
                         {
                             // A new start marker inside a frame restarts it, discarding bytes
                             // gathered so far.
-                            if (num3 == 0xfc)
+                            if (escaped == CODE_PACKET_START_ACK)
                             {
-                                packet1.AckReq = true;
-                                list1.Clear();
+                                packet.AckReq = true;
+                                data.Clear();
                                 continue;
                             }
-                            if (num3 == 0xfe)
+                            if (escaped == CODE_PACKET_START_NOACK)
                             {
-                                packet1.AckReq = false;
-                                list1.Clear();
+                                packet.AckReq = false;
+                                data.Clear();
                                 continue;
                             }
                             // Any other byte after 0xff is kept literally, together with the 0xff.
-                            if (list1.Count < 0xff)
+                            if (data.Count < MAX_PACKET_SIZE)
                             {
-                                list1.Add(0xff);
+                                data.Add(CODE_PACKET_ESCAPE);
                             }
-                            if (list1.Count < 0xff)
+                            if (data.Count < MAX_PACKET_SIZE)
                             {
-                                list1.Add(num2);
+                                data.Add(escaped);
                             }
                             continue;
                         }
-                        flag1 = false;
+                        reading = false;
                         continue;
                     }
                     // Payload is capped at MAX_PACKET_SIZE bytes, and any extra bytes are dropped
                     // silently.
-                    if (list1.Count < 0xff)
+                    if (data.Count < MAX_PACKET_SIZE)
                     {
-                        list1.Add(num1);
+                        data.Add(received);
                     }
                 }
                 // First byte is the tag. Data keeps the rest, including the trailing packet number
                 // and checksum, so duplicate detection compares packet numbers too.
-                if (list1.Count > 0)
+                if (data.Count > 0)
                 {
-                    packet1.Tag = list1[0];
-                    list1.RemoveAt(0);
-                    packet1.Data = list1.ToArray();
+                    packet.Tag = data[0];
+                    data.RemoveAt(0);
+                    packet.Data = data.ToArray();
                 }
                 else
                 {
-                    packet1.Tag = 0;
-                    packet1.Data = new byte[0];
+                    packet.Tag = 0;
+                    packet.Data = new byte[0];
                 }
                 // Sums every Data byte except the last, so the sender's packet number is included,
                 // matching how xSendPacket computed it.
-                byte num4 = this.xCalcChecksum(packet1.Data, packet1.Tag, null, packet1.Data.Length - 1);
+                byte checkSum = this.xCalcChecksum(packet.Data, packet.Tag, null, packet.Data.Length - 1);
                 // The ack goes out before verification and carries the locally computed checksum.
                 // The sender compares it with its own, so a corrupted frame leads to a resend
                 // rather than a silent loss.
-                if (packet1.AckReq)
+                if (packet.AckReq)
                 {
-                    this.xSendAck(num4);
+                    this.xSendAck(checkSum);
                 }
-                if ((packet1.Data.Length == 0) || (num4 != packet1.Data[packet1.Data.Length - 1]))
+                if ((packet.Data.Length == 0) || (checkSum != packet.Data[packet.Data.Length - 1]))
                 {
                     this.mCtrl.RecordDone(Resources.CheckSumFailure, false);
                     continue;
                 }
-                if (ignoreDuplicates && ((this.mLastPacket != null) && this.mLastPacket.Equals(packet1)))
+                if (ignoreDuplicates && ((this.mLastPacket != null) && this.mLastPacket.Equals(packet)))
                 {
                     this.mCtrl.RecordDone(Resources.DuplicatePacketFound, false);
                     continue;
@@ -161,18 +160,17 @@ namespace Lorletor.SI.EasiCheckTrans
                 break;
             }
             // Only accepted packets become the reference for duplicate detection.
-            this.mLastPacket = packet1;
-            return packet1;
+            this.mLastPacket = packet;
+            return packet;
         }
 
         protected void xSendAck(byte checkSum)
         {
-            byte[] buffer1 = new byte[3];
-            buffer1[0] = 0xff;
-            buffer1[1] = 0xfb;
-            buffer1[2] = checkSum;
-            byte[] buffer = buffer1;
-            base.xSendBytes(buffer);
+            byte[] ack = new byte[3];
+            ack[0] = CODE_PACKET_ESCAPE;
+            ack[1] = CODE_PACKET_ACK;
+            ack[2] = checkSum;
+            base.xSendBytes(ack);
         }
 
         /// <summary>
@@ -183,32 +181,32 @@ namespace Lorletor.SI.EasiCheckTrans
         {
             byte escapeCount = 0;
             List<byte> encoded = new List<byte>(2 + packet.Data.Length);
-            encoded.Add(0xff);
+            encoded.Add(CODE_START);
             if (packet.AckReq)
             {
-                encoded.Add(0xfc);
+                encoded.Add(CODE_PACKET_START_ACK);
             }
             else
             {
-                encoded.Add(0xfe);
+                encoded.Add(CODE_PACKET_START_NOACK);
             }
             encoded.Add(packet.Tag);
-            foreach (byte num2 in packet.Data)
+            foreach (byte dataByte in packet.Data)
             {
-                this.xEncodeByteIntoPacket(encoded, num2, ref escapeCount);
+                this.xEncodeByteIntoPacket(encoded, dataByte, ref escapeCount);
             }
             // Only the low byte of the counter goes on the wire, so numbers wrap after 255.
             byte next = (byte) (this.mNextPacketNo & 0xff);
             this.xEncodeByteIntoPacket(encoded, next, ref escapeCount);
-            byte checkSum = this.xCalcChecksum(packet.Data, packet.Tag, new byte?(next));
+            byte checkSum = this.xCalcChecksum(packet.Data, packet.Tag, next);
             this.xEncodeByteIntoPacket(encoded, checkSum, ref escapeCount);
             this.xEncodeByteIntoPacketFinish(encoded, ref escapeCount);
-            encoded.Add(0xff);
-            encoded.Add(0xfd);
-            bool flag = false;
+            encoded.Add(CODE_PACKET_ESCAPE);
+            encoded.Add(CODE_PACKET_END);
+            bool sent = false;
             // Up to MAX_RESENDS sends. Failures or timeouts while awaiting the ack are swallowed
             // and count as a failed try.
-            for (int i = 0; (i < 10) && !flag; i++)
+            for (int i = 0; (i < MAX_RESENDS) && !sent; i++)
             {
                 this.mCtrl.EnsureShouldContinue();
                 if (i > 0)
@@ -218,21 +216,21 @@ namespace Lorletor.SI.EasiCheckTrans
                 base.xSendBytes(encoded.ToArray());
                 if (!packet.AckReq)
                 {
-                    flag = true;
+                    sent = true;
                     continue;
                 }
                 try
                 {
                     if (this.xReceiveAck() == checkSum)
                     {
-                        flag = true;
+                        sent = true;
                     }
                 }
                 catch
                 {
                 }
             }
-            if (!flag)
+            if (!sent)
             {
                 throw new Exception(Resources.CheckSumFailure);
             }
@@ -289,16 +287,16 @@ namespace Lorletor.SI.EasiCheckTrans
             do
             {
                 this.mCtrl.EnsureShouldContinue();
-                base.xAwaitByte(0xff);
+                base.xAwaitByte(CODE_PACKET_ESCAPE);
                 received = base.xRecvBytes(2);
             }
-            while (received[0] != 0xfb);
+            while (received[0] != CODE_PACKET_ACK);
             return received[1];
         }
 
         protected byte xCalcChecksum(IEnumerable<byte> bytes, byte tag, byte? sendPackNo)
         {
-            return this.xCalcChecksum(bytes, tag, sendPackNo, 0x7fffffff);
+            return this.xCalcChecksum(bytes, tag, sendPackNo, int.MaxValue);
         }
 
         /// <summary>
@@ -307,22 +305,22 @@ namespace Lorletor.SI.EasiCheckTrans
         /// </summary>
         protected byte xCalcChecksum(IEnumerable<byte> bytes, byte tag, byte? sendPackNo, int maxLen)
         {
-            byte num = 0xff;
-            num = (byte) (num - tag);
-            int num2 = 0;
-            foreach (byte num3 in bytes)
+            byte checkSum = 0xff;
+            checkSum = (byte) (checkSum - tag);
+            int count = 0;
+            foreach (byte b in bytes)
             {
-                num = (byte) (num - num3);
-                if (++num2 >= maxLen)
+                checkSum = (byte) (checkSum - b);
+                if (++count >= maxLen)
                 {
                     break;
                 }
             }
             if (sendPackNo != null)
             {
-                num = (byte) (num - sendPackNo.Value);
+                checkSum = (byte) (checkSum - sendPackNo.Value);
             }
-            return num;
+            return checkSum;
         }
 
         /// <summary>
@@ -402,13 +400,13 @@ namespace Lorletor.SI.EasiCheckTrans
 
             public override int GetHashCode()
             {
-                int num = base.GetHashCode();
+                int hash = base.GetHashCode();
                 if (this.Data != null)
                 {
-                    num ^= this.Data.GetHashCode();
+                    hash ^= this.Data.GetHashCode();
                 }
-                num ^= this.Tag.GetHashCode();
-                return (num ^ this.AckReq.GetHashCode());
+                hash ^= this.Tag.GetHashCode();
+                return (hash ^ this.AckReq.GetHashCode());
             }
         }
     }
