@@ -38,8 +38,7 @@ namespace Lorletor.Utils
                 // A missing file gives fresh defaults with IsLoaded false, and PostLoadProcessing
                 // still runs.
                 AppSettingsBasic<T>.Default = new T();
-                var d3f = AppSettingsBasic<T>.Default;
-                d3f.PostLoadProcessing();
+                AppSettingsBasic<T>.Default.PostLoadProcessing();
                 return;
             }
 
@@ -50,8 +49,7 @@ namespace Lorletor.Utils
                 // next line then throws.
                 AppSettingsBasic<T>.Default = serializer.Deserialize( input ) as T;
                 AppSettingsBasic<T>.Default.IsLoaded = true;
-                var def2 = AppSettingsBasic<T>.Default;
-                def2.PostLoadProcessing();
+                AppSettingsBasic<T>.Default.PostLoadProcessing();
             }
         }
 
@@ -70,10 +68,9 @@ namespace Lorletor.Utils
             {
                 Directory.CreateDirectory( dirpath );
             }
-            var def2 = AppSettingsBasic<T>.Default;
             // FileMode.Create truncates any existing file, so a failed serialization leaves a
             // partial file behind.
-            using( var output = new FileStream( def2.FilePath, FileMode.Create, FileAccess.Write ) )
+            using( var output = new FileStream( path, FileMode.Create, FileAccess.Write ) )
             {
                 var serializer = new XmlSerializer( typeof( T ) );
                 serializer.Serialize( output, AppSettingsBasic<T>.Default );
