@@ -168,6 +168,7 @@ namespace Lorletor.Utils
 		}
 		
 		private const string RM_SCHEMANAME = "SchemaName";
+		private const string SCHEMA_VERSION_QUERY = "SELECT COALESCE(version, -1), appversion\r\n                      FROM schemaVersion\r\n                      WHERE name = ?";
 
 		/// <summary>
 		/// Reads the stored version for this schema name, then runs schema_N resources in order,
@@ -184,7 +185,7 @@ namespace Lorletor.Utils
 
 			try
 			{
-				using (IDbCommand cmd = CreateCommand("SELECT COALESCE(version, -1), appversion\r\n                      FROM schemaVersion\r\n                      WHERE name = ?", db))
+				using (IDbCommand cmd = CreateCommand(SCHEMA_VERSION_QUERY, db))
 				{
 					AddParameter(cmd, "name", defSN);
 
@@ -202,7 +203,7 @@ namespace Lorletor.Utils
 			{
 				updateSchemaVersionTable(db, defSN);
 				// The table must be readable now; otherwise the error propagates instead of repeating.
-				using (IDbCommand check = CreateCommand("SELECT COALESCE(version, -1), appversion\r\n                      FROM schemaVersion\r\n                      WHERE name = ?", db))
+				using (IDbCommand check = CreateCommand(SCHEMA_VERSION_QUERY, db))
 				{
 					AddParameter(check, "name", defSN);
 					check.ExecuteScalar();
