@@ -819,7 +819,7 @@ namespace Lorletor
             lock (sender)
             {
                 b = new byte[s.BytesToRead];
-                s.Read(b, 0, s.BytesToRead);
+                s.Read(b, 0, b.Length);
             }
             Console.Write("Unexpected serial data");
             foreach (byte id in b)
