@@ -53,6 +53,7 @@ namespace Lorletor.Utils
           }
           else if(this.bytestuff.RxAck())
           {
+            this.bytestuff.ClearRx();
             if(txQueue.Count > 0)
             {
               SendNext(port);
