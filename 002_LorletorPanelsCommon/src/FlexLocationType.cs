@@ -65,7 +65,7 @@ namespace Lorletor.Panels.Common
 
       #region xCreateUniqueID
       /// <summary>
-      /// Always 0, so the ID of a None location is just the low byte of its LOCTYPE, which is 0.
+      /// Always 0, so the ID of a None location is just its LOCTYPE, which is 0.
       /// </summary>
       protected override long xCreateUniqueID56Bit(int[] values)
       {
@@ -1255,14 +1255,13 @@ namespace Lorletor.Panels.Common
     /// </summary>
     public long CreateUniqueID(int[] values)
     {
-      // The subclass ID is shifted left 8 bits to make room for the low byte of the location type
-      // in slot 0, so only 56 bits of the subclass result survive and any set bit above bit 55 is
-      // lost. Example: NetworkPanel with values {11200000, 1, 3} gives a subclass ID of 0x0301,
-      // shifted to 0x030100, and OR'd with 11200000 & 0xff = 0xC0, giving 0x0301C0.
-      long r = xCreateUniqueID56Bit(values) << 8;
-      // Only the low byte of the location type goes into the ID, so two location types whose
-      // LOCTYPE values share a low byte can produce equal IDs for the same remaining fields.
-      long m = values[0] & 0xff;
+      // The subclass ID is shifted left 24 bits to make room for the whole location type in slot
+      // 0, which is below 2^24, so two location types never share an ID. No subclass uses more
+      // than 40 bits, so none is lost. Example: NetworkPanel with values {11200000, 1, 3} gives a
+      // subclass ID of 0x0301, shifted to 0x0301000000, and OR'd with 11200000 = 0xAAE600, giving
+      // 0x0301AAE600.
+      long r = xCreateUniqueID56Bit(values) << 24;
+      long m = values[0] & 0xffffff;
 
       return r | m;
     }

@@ -83,6 +83,8 @@ namespace Lorletor.Tests.PanelsCommon
             Assert.Equal(NetworkStatus.STATE.Alarm, status.FindDeviceItem(1, 1, 1, 1).SignificantState.State);
             Assert.Equal(NetworkStatus.STATE.Fault, status.FindDeviceItem(1, 1, 1, 2).SignificantState.State);
             Assert.Equal(NetworkStatus.STATE.Alarm, status.CalculateCombinedSigState().State);
+            // A board ZS with the same numbers as device 1 is another place, not that device.
+            Assert.Null(status.FindItem(new FlexLocation(new FlexLocationType.NetworkPanelBoardZS()) { NetworkAddress = 1, PanelAddress = 1, Board = 1, ZSNumber = 1 }));
 
             log.Events.GiveLogs(Event(3, 2, 1, NetworkLog.EVENTTYPE.AlarmEnd, 11));
             log.Events.Compile();
