@@ -298,13 +298,11 @@ namespace Lorletor.SI.Config
                 IgnoreCommandsPanels = new List<int>();
                 for (int i = 1; i <= 128; i++)
                 {
-                    bool status  = (pd3.Data[(i       - 1) / 8] & (1 << ((i - 1) % 8))) > 0;
                     bool commands= (pd3.Data[16 + (i - 1) / 8] & (1 << ((i - 1) % 8))) > 0;
 
                     // A panel is in the command ignore list when its bit in the second 16-byte map
-                    // (offset 16) differs from its bit in the status map, not when the command bit
-                    // alone is set; reading the command map by itself would give a different list.
-                    if (status != commands)
+                    // (offset 16) is set, whatever its bit in the status map.
+                    if (commands)
                         IgnoreCommandsPanels.Add(i);
                 }
 
