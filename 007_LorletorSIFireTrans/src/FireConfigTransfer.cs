@@ -1744,9 +1744,8 @@ namespace Lorletor.SI.FireTrans
 					byte[] data = new byte[4];
 					foreach (FirePanelOutput fp in mTranPanel.Panel.Outputs)
 					{
-						// The cadence array holds 4 slots, but the check lets through only
-						// ULNumber values up to 3.
-						if (fp.Type == 0xFFFF00 && fp.ULNumber < data.Length)
+						// The cadence array holds 4 slots, one for each ULNumber from 1 to 4.
+						if (fp.Type == 0xFFFF00 && fp.ULNumber <= data.Length)
 						{
 							data[fp.ULNumber - 1] = Convert.ToByte(fp.ULCadence);
 						}
